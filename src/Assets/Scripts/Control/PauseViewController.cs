@@ -1,0 +1,91 @@
+using G.Model.Config;
+using G.UI;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class PauseViewController : Singleton<PauseViewController>
+{
+    private List<SkillSelectConfig> configs_;
+    private List<SkillSelectConfig> configs
+    {
+        get
+        {
+            if (configs_ == null)
+            {
+                configs_ = G.Model.Config.ConfigManager.Instance.GetListConfigByLabel<SkillSelectConfig>(ControlConfig.skillSelectPauseConfig);
+            }
+            return configs_;
+        }
+    }
+
+    public void ShowPauseView()
+    {
+        UIManager.Instance.ShowUIViewById((int)ViewWindowId.PauseView, CanvasLayerOption.Overlay, oo =>
+          {
+              OnViewOpen();
+          });
+    }
+
+    private void OnViewOpen()
+    {
+        List<SkillSelectConfig> results = GetRandomConfig();
+        if (results == null)
+        {
+            Debug.LogError("LoadConfigByPauseError");
+            UIManager.Instance.CloseViewById((int)ViewWindowId.PauseView, true);
+            return;
+        }
+        PauseView view = G.UI.UIManager.Instance.GetUiView<PauseView>();
+        if (view != null)
+        {
+            view.InitPauseUI(results);
+        }
+    }
+
+    private List<SkillSelectConfig> GetRandomConfig()
+    {
+        if (configs == null) return null;
+        List<EnhanceType> randomEnhanceType = new List<EnhanceType>();
+        //权重
+        List<EnhanceType> seeds = new List<EnhanceType>();
+        for (int i = 0; i < configs.Count; i++)
+        {
+            for (int j = 0; j < configs[i].weight; j++)
+            {
+                seeds.Add(configs[i].enhanceType);
+            }
+        }
+        seeds.Sort((a, b) => (seeds.Count / 2).CompareTo(UnityEngine.Random.Range(0, seeds.Count)));
+
+        int typeCount = 4;
+        for (; typeCount > 0; typeCount--)
+        {
+            if (seeds.Count == 0)
+            {
+                Debug.LogError("data error when pause");
+                //data error
+                break;
+            }
+            EnhanceType etGet1 = seeds[UnityEngine.Random.Range(0, seeds.Count - 1)];
+            seeds = new List<EnhanceType>(seeds.Where(t => t != etGet1));
+            randomEnhanceType.Add(etGet1);
+        }
+        List<SkillSelectConfig> results = new List<SkillSelectConfig>();
+
+        for (int i = 0; i < configs.Count; i++)
+        {
+            SkillSelectConfig nowConfig = configs[i];
+            if (randomEnhanceType.Contains(nowConfig.enhanceType))
+            {
+                results.Add(nowConfig);
+                bool isAddBig = UnityEngine.Random.value < nowConfig.subWeightSmall * 0.01f;
+                int minBuff = isAddBig ? nowConfig.addBigMin : nowConfig.addSmallMin;
+                int maxBuff = isAddBig ? nowConfig.addBigMax : nowConfig.addSmallMax;
+                nowConfig.randomResult = UnityEngine.Random.Range(minBuff, maxBuff);
+            }
+        }
+        return results;
+    }
+}

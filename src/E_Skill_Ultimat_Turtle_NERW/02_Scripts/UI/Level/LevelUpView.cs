@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using F;
+using G.Controller;
+using G.Model;
+using G.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public class LevelUpView : BaseView
+{
+	private Image imgRoot;
+
+	private Image imgHP;
+
+	private Text txtHP;
+
+	private Image imgAttack;
+
+	private Text txtAttack;
+
+	private Image imgDef;
+
+	private Text txtDef;
+
+	private Button btnMask;
+
+	private List<int> addAttributes = new List<int>();
+
+	private void Awake()
+	{
+		imgRoot = base.transform.Find("Image").GetComponent<Image>();
+		imgHP = imgRoot.transform.Find("ImageHP").GetComponent<Image>();
+		txtHP = imgHP.transform.Find("txtHP").GetComponent<Text>();
+		imgAttack = imgRoot.transform.Find("ImageAttack").GetComponent<Image>();
+		txtAttack = imgAttack.transform.Find("txtAttack").GetComponent<Text>();
+		imgDef = imgRoot.transform.Find("ImageDef").GetComponent<Image>();
+		txtDef = imgDef.transform.Find("txtDef").GetComponent<Text>();
+		btnMask = base.transform.GetComponent<Button>();
+	}
+
+	protected override void onFirst()
+	{
+		PointerClickListener.Get(btnMask.gameObject).onClick = OnCloseClick;
+	}
+
+	protected override void onShow(params object[] args)
+	{
+		AudioManager.Instance.playSound("renwushengji");
+		GetAttribute(Convert.ToInt32(args[0]));
+		ShowAttribute();
+	}
+
+	private void GetAttribute(int heroId)
+	{
+		int level = Singleton<HeroDataMgr>.Instance.GetHeroInfo(heroId).Level;
+		HeroConfig heroConfig = Singleton<HeroDataMgr>.Instance.GetHeroConfig(heroId);
+		int hPByLevel = HeroAtributeHelper.GetHPByLevel(heroConfig.hpValue, level - 1);
+		int attackByLevel = HeroAtributeHelper.GetAttackByLevel(heroConfig.attack, level - 1);
+		int deffendByLevel = HeroAtributeHelper.GetDeffendByLevel(level - 1);
+		int hPByLevel2 = HeroAtributeHelper.GetHPByLevel(heroConfig.hpValue, level);
+		int attackByLevel2 = HeroAtributeHelper.GetAttackByLevel(heroConfig.attack, level);
+		int deffendByLevel2 = HeroAtributeHelper.GetDeffendByLevel(level);
+		if (attackByLevel2 > attackByLevel)
+		{
+			addAttributes.Add(attackByLevel2 - attackByLevel);
+			txtAttack.text = "攻击力   +" + (attackByLevel2 - attackByLevel).ToString();
+		}
+		imgAttack.gameObject.SetActive(attackByLevel2 > attackByLevel);
+		if (hPByLevel2 > hPByLevel)
+		{
+			addAttributes.Add(hPByLevel2 - hPByLevel);
+			txtHP.text = "生命值   +" + (hPByLevel2 - hPByLevel).ToString();
+		}
+		imgHP.gameObject.SetActive(hPByLevel2 > hPByLevel);
+		if (deffendByLevel2 > deffendByLevel)
+		{
+			addAttributes.Add(deffendByLevel2 - deffendByLevel);
+			txtDef.text = "防御力   +" + (deffendByLevel2 - deffendByLevel).ToString();
+		}
+		imgDef.gameObject.SetActive(deffendByLevel2 > deffendByLevel);
+	}
+
+	private void ShowAttribute()
+	{
+		if (addAttributes.Count == 0)
+		{
+			imgRoot.rectTransform.sizeDelta = new Vector2(0f, 520f);
+		}
+		else if (addAttributes.Count == 1)
+		{
+			imgRoot.rectTransform.sizeDelta = new Vector2(0f, 620f);
+		}
+		else if (addAttributes.Count == 2)
+		{
+			imgRoot.rectTransform.sizeDelta = new Vector2(0f, 720f);
+		}
+		else if (addAttributes.Count == 3)
+		{
+			imgRoot.rectTransform.sizeDelta = new Vector2(0f, 820f);
+		}
+	}
+
+	private void OnCloseClick(GameObject go)
+	{
+		UIManager.Instance.CloseTopView(true);
+	}
+}

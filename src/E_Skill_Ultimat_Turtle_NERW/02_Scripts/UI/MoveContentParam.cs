@@ -1,0 +1,34 @@
+using UnityEngine;
+
+internal class MoveContentParam
+{
+	public Transform content;
+
+	public Vector3 targetPosition;
+
+	public float duration;
+
+	private float timer;
+
+	public MoveContentParam(Transform c, Vector3 v, float f)
+	{
+		content = c;
+		targetPosition = v;
+		duration = f;
+	}
+
+	internal bool IsEnd()
+	{
+		return timer > duration;
+	}
+
+	internal void Update()
+	{
+		timer += Time.deltaTime;
+		if ((bool)content)
+		{
+			float progress = Mathf.Clamp(timer / duration, 0f, 1f);
+			content.localPosition = Vector3.Lerp(content.localPosition, targetPosition, progress);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DestroyDelay : MonoBehaviour
+{
+    public float delayDestroyTime = 1f;
+
+    void Start()
+    {
+        Destroy(this.gameObject, delayDestroyTime);
+    }
+}

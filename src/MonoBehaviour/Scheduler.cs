@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Scheduler : Singleton<Scheduler>
+{
+    private class Ser
+    {
+        public Action action;
+        public float interval;
+        public float timer;
+        public bool loop;
+        public int repeat;
+        public bool useFrame;
+        public int frame;
+        public int frameCounter;
+    }
+
+    private List<Ser> allAction = new List<Ser>();
+
+    public void AddTimer(Action action, float delay, bool loop = false, int repeat = 0)
+    {
+        var ser = new Ser { action = action, loop = loop, repeat = repeat, timer = delay, interval = delay };
+        allAction.Add(ser);
+    }
+
+    public void AddFramer(Action action, int frame, bool loop = false, int repeat = 0)
+    {
+        var ser = new Ser
+        {
+            action = action,
+            loop = loop,
+            repeat = repeat,
+            frame = frame,
+            frameCounter = frame,
+            useFrame = true
+        };
+        allAction.Add(ser);
+    }
+
+    public void UnRegTimer(Action a)
+    {
+        for (var i = allAction.Count - 1; i >= 0; i--)
+        {
+            if (allAction[i].action == a)
+            {
+                allAction.RemoveAt(i);
+            }
+        }
+    }
+
+    public void Update()
+    {
+        var curTime = allAction.Count;
+        if (curTime > 0)
+        {
+            for (var i = curTime - 1; i >= 0; i--)
+            {
+                var ser = allAction[i];
+                if (ser.useFrame)
+                {
+                    ser.frameCounter--;
+                    if (ser.frameCounter <= 0)
+                    {
+                        ser.action?.Invoke();
+                        if (ser.loop)
+                            ser.frameCounter = ser.frame;
+                        else
+                        {
+                            ser.repeat--;
+                            if (ser.repeat > 0)
+                                ser.frameCounter = ser.frame;
+                            else
+                                allAction.RemoveAt(i);
+                        }
+                    }
+                }
+                else
+                {
+                    ser.timer -= Time.deltaTime;
+                    if (ser.timer <= 0)
+                    {
+                        ser.timer = ser.interval;
+                        ser.action?.Invoke();
+                        if (!ser.loop)
+                        {
+                            if (ser.repeat > 0)
+                            {
+                                ser.repeat--;
+                                if (ser.repeat == 0)
+                                    allAction.RemoveAt(i);
+                            }
+                            else
+                                allAction.Remove(ser);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SoftMasking{
+    public interface IMaterialReplacer{
+        int order{get;}
+        Material Replace(Material material);
+    }
+}

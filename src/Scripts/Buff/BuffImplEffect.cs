@@ -1,0 +1,48 @@
+using UnityEngine;
+using System;
+using Spine.Unity;
+using Spine;
+
+public class BuffImplEffect : BuffBase
+{
+    private string text;
+    private GameObject buffEffectObj;
+    private Bone spineHeadBone;
+    public BuffImplEffect(Hero o, float t, string effectName) : base(o, t, effectName)
+    {
+    }
+
+    public override void Enter()
+    {
+        base.Enter();
+        spineHeadBone = owner.spineAnimation.skeleton.FindBone("body_top");
+        Singleton<EffectController>.Instance.CreateEffect(addtionalBuffName, spineHeadBone.GetWorldPosition(owner.spineAnimation.transform), BuffTimer, (e) =>
+        {
+            buffEffectObj = e;
+            buffEffectObj.gameObject.SetActive(true);
+            UnityEngine.Object.Destroy(buffEffectObj, BuffTimer);
+            buffEffectObj.gameObject.SetActive(true);
+            TextMesh tm = buffEffectObj.GetComponentInChildren<TextMesh>();
+            if( tm )
+            {
+                tm.text = text;
+            }
+        });
+    }
+
+    public override void Update()
+    {
+        base.Update();
+
+        if (buffEffectObj && spineHeadBone != null)
+        {
+            buffEffectObj.transform.position = spineHeadBone.GetWorldPosition(owner.spineAnimation.transform);
+        }
+    }
+
+    public override void SetText(string str)
+    {
+        base.SetText(str);
+        this.text = str;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BodyPartSignal : MonoBehaviour
+{
+    public Hero.BodyPart bodyPart;
+}

@@ -1,0 +1,5 @@
+public enum RewardHeroGetWayType{
+    Receive,
+    ContinueFight,
+    SignIn
+}

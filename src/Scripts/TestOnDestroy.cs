@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TestOnDestroy : MonoBehaviour {
+
+    void OnDestroy()
+    {
+        Debug.LogError("OnDestroy");
+    }
+}

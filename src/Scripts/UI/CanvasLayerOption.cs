@@ -1,0 +1,12 @@
+namespace G.UI{
+    public enum CanvasLayerOption{
+        CachePool,
+        Dynamic,
+        Game,
+        Overlay,
+        System,
+        UIEffect,
+        UIMask,
+        Loading
+    }
+}
