@@ -15,7 +15,7 @@ public class InputController : Singleton<InputController>
             if (!_camMain)
                 _camMain = Camera.main;
             if (!_camMain)
-                _camMain = FindObjectOfType<Camera>();
+                _camMain = UnityEngine.Object.FindObjectOfType<Camera>();
             return _camMain;
         }
     }

@@ -1,11 +1,3 @@
-public enum TreasureHuntType {
-    Gold,
-    Lottery,
-    Hero,
-    Skill,
-    None,
-}
-
 public class TreasureHuntConfig {
 
     public TreasureHuntType TeasureHuntType { get; }

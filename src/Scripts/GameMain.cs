@@ -45,7 +45,7 @@ public class GameMain : MonoSingleton<GameMain>
         HeroConfig fightHeroConfig = HeroDataMgr.Instance.GetHeroConfig(fightHeroId);
         PlayerInfo.Instance.SetName(fightHeroConfig.name);
 
-        UIManager.Instance.ShowUIViewById(GameUIViewId.HomePageView, CanvasLayerOption.Game, (obj) =>
+        UIManager.Instance.ShowUIViewById((int)PanelDef.MainView, CanvasLayerOption.Game, (obj) =>
           {
           });
     }

@@ -1,5 +1,6 @@
 public enum RewardHeroGetWayType{
     Receive,
     ContinueFight,
-    SignIn
+    SignIn,
+    Exchange
 }

@@ -25,7 +25,8 @@ public enum GetWayType{
     GoldBuy,
     Level,
     SignIn,
-    TreasureHunt
+    TreasureHunt,
+    None
 }
 public enum TreasureHuntType{
     Gold=1,

@@ -22,7 +22,7 @@ public class SkillImplJiangziya : SkillBase
         Singleton<Scheduler>.Instance.AddTimer(() => 
         {
             enemy.AddBuff(skillData.adddtionalBuff, skillData.skillBuffDuration, skillData.skillBuffName, skillData.skillBuffFactor);
-        }, duration: 0.9f);
+        }, delay: 0.9f);
     }
 
     public override void OnExitSkill()

@@ -102,7 +102,7 @@ public class SkillImplMultiLaser : SkillBase
             {
                 this.effectObjectLaser = effectObj;
             });
-        }, duration: 0.1f);
+        }, delay: 0.1f);
     }
 
     private Vector3 GetEffectCenterPosition(Hero enemyTarget,out float length,out Vector3 start,out Vector3 end)

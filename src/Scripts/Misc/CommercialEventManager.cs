@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using F;
-using Spine.Collections;
 using UnityEngine;
 
 namespace F.Commercial

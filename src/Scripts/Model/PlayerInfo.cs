@@ -152,7 +152,7 @@ namespace G.Model
             DataSaver.Instance.Flush();
         }
 
-        public void AddGold(int gold, int viewId)
+        public void AddGold(int gold, int viewId = -1)
         {
             var _gold = Gold + gold;
             SetGold(_gold);

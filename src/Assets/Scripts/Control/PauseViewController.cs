@@ -22,7 +22,7 @@ public class PauseViewController : Singleton<PauseViewController>
 
     public void ShowPauseView()
     {
-        UIManager.Instance.ShowUIViewById((int)ViewWindowId.PauseView, CanvasLayerOption.Overlay, oo =>
+        UIManager.Instance.ShowUIViewById((int)PanelDef.PauseView, CanvasLayerOption.Overlay, oo =>
           {
               OnViewOpen();
           });
@@ -34,7 +34,7 @@ public class PauseViewController : Singleton<PauseViewController>
         if (results == null)
         {
             Debug.LogError("LoadConfigByPauseError");
-            UIManager.Instance.CloseViewById((int)ViewWindowId.PauseView, true);
+            UIManager.Instance.CloseViewById((int)PanelDef.PauseView, true);
             return;
         }
         PauseView view = G.UI.UIManager.Instance.GetUiView<PauseView>();

@@ -13,7 +13,7 @@ public class SkillSelectController : Singleton<SkillSelectController>
     {
         F.MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client",
             new string[] { "event", "skill_select_view" });
-        UIManager.Instance.ShowUIViewById((int)ViewWindowId.SkillSelect, CanvasLayerOption.Overlay, oo =>
+        UIManager.Instance.ShowUIViewById((int)PanelDef.SkillSelectView, CanvasLayerOption.Overlay, oo =>
         {
             OnViewOpen();
         });
@@ -37,7 +37,7 @@ public class SkillSelectController : Singleton<SkillSelectController>
         if (results == null)
         {
             Debug.LogError("LoadConfigError");
-            UIManager.Instance.CloseViewById((int)ViewWindowId.SkillSelect, true);
+            UIManager.Instance.CloseViewById((int)PanelDef.SkillSelectView, true);
             return;
         }
         SkillSelectView view = G.UI.UIManager.Instance.GetUiView<SkillSelectView>();

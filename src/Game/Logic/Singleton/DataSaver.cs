@@ -37,7 +37,7 @@ public class DataSaver : Singleton<DataSaver>
             var json = File.ReadAllText(saveFilePath);
             if (!string.IsNullOrEmpty(json))
             {
-                dataRoot = MyJson.Parse(json) as JsonNode_Object;
+                dataRoot = MyJson.MyJson.Parse(json) as JsonNode_Object;
             }
             else
             {

@@ -1,5 +1,4 @@
 using F;
-using G.Manager;
 using G.Model;
 using Spine;
 using Spine.Unity;

@@ -198,7 +198,7 @@ namespace  G.Model.Config{
                     if (b){
                         try{
                             string jsonString = Encoding.UTF8.GetString(jsonData);
-                            var js = MyJson.Parse(jsonString) as MyJson.JsonNode_Object;
+                            var js = MyJson.MyJson.Parse(jsonString) as MyJson.JsonNode_Object;
                             var msgKey = "err_msg";
                             var msgResult = "result";
                             if (js.ContainsKey(msgKey) &&

@@ -83,7 +83,7 @@ public class GetSignRewardView : BaseView
 
     private void OnCloseClick(GameObject go)
     {
-        if (type == GetSignRewardViewType.Common||
+        if (type == GetSignRewardViewType.SignLottery||
             type == GetSignRewardViewType.SignShard)//普通领取后 需要弹出
         {
             if (SignInDataMgr.Instance.IsVide && SignInDataMgr.Instance.IsVideOk)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using F;
-using G.Controller;
 using G.Model;
 using G.UI;
 using UnityEngine;

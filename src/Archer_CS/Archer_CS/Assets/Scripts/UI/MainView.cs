@@ -171,7 +171,7 @@ public class MainView : BaseView
                 if (Application.internetReachability != NetworkReachability.NotReachable &&
                     !Singleton<SignInDataMgr>.Instance.IsPopUped)
                 {
-                    UIManager.Instance.ShowUIViewById((int)PanelDef.SignInView, CanvasLayerOption.Overlay);
+                    UIManager.Instance.ShowUIViewById((int)PanelDef.SevenDaySignInView, CanvasLayerOption.Overlay);
                 }
 
                 break;
@@ -334,7 +334,7 @@ public class MainView : BaseView
 
     private void OnSignInClick(GameObject go)
     {
-        UIManager.Instance.ShowUIViewById((int)PanelDef.SignInView, CanvasLayerOption.Overlay);
+        UIManager.Instance.ShowUIViewById((int)PanelDef.SevenDaySignInView, CanvasLayerOption.Overlay);
     }
 
     private IEnumerator GetServerTimeSp()
@@ -349,7 +349,7 @@ public class MainView : BaseView
         }
         else
         {
-            var obj = (MyJson.JsonNode_Object)MyJson.Parse(request.downloadHandler.text);
+            var obj = (MyJson.JsonNode_Object)MyJson.MyJson.Parse(request.downloadHandler.text);
             var visitTimeSp = obj["timestamp"].ToString();
             var currTimeSp = double.Parse(visitTimeSp);
             DateTime dtOld = Utils.SecondsToDt(currTimeSp);
@@ -357,7 +357,7 @@ public class MainView : BaseView
             PlayRightTioBtnAnim();
             if (!Singleton<SignInDataMgr>.Instance.IsPopUped)
             {
-                UIManager.Instance.ShowUIViewById((int)PanelDef.SignInView, CanvasLayerOption.Overlay);
+                UIManager.Instance.ShowUIViewById((int)PanelDef.SevenDaySignInView, CanvasLayerOption.Overlay);
             }
         }
     }
@@ -429,7 +429,7 @@ public class MainView : BaseView
     private void OnSelectHeroClick(GameObject go)
     {
         F.MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client", "event", "hero_tap_click");
-        UIManager.Instance.ShowUIViewById((int)PanelDef.HeroView, CanvasLayerOption.Game);
+        UIManager.Instance.ShowUIViewById((int)PanelDef.HeroSelectView, CanvasLayerOption.Game);
         switch (go.name)
         {
             case "btnHero": // 角色icon 进入选择角色
@@ -496,7 +496,7 @@ public class MainView : BaseView
     {
         F.MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client", "event", "pass_level_tab_click");
         Debug.Log("Checkpoint");
-        UIManager.Instance.ShowUIViewById((int)PanelDef.CheckpointView, CanvasLayerOption.Game);
+        UIManager.Instance.ShowUIViewById((int)PanelDef.LevelSelectView, CanvasLayerOption.Game);
         F.MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client", "event", "pass_level_tab_show");
 
     }

@@ -307,7 +307,7 @@ public class PauseView : BaseView
 
     void OnContinueClick()
     {
-        UIManager.Instance.CloseViewById((int)UIType.Pause, true);
+        UIManager.Instance.CloseViewById((int)PanelDef.PauseView, true);
         Time.timeScale = 1;
         Singleton<LevelController>.Instance.SetHeroPauseState(false);
         if (currentGotSkills.Count > 0)
@@ -354,9 +354,9 @@ public class PauseView : BaseView
         Time.timeScale = 1;
         Singleton<LevelController>.Instance.UnLoadCurLevel(true);
         trPauseRoot.gameObject.SetActive(false);
-        UIManager.Instance.CloseViewById((int)UIType.Loading, true);
-        UIManager.Instance.CloseViewById((int)UIType.Pause, true);
-        UIManager.Instance.ShowUIViewById((int)UIType.Select, CanvasLayerOption.Game, (o2) => { }, "st_restart");
+        UIManager.Instance.CloseViewById((int)PanelDef.LoadingView, true);
+        UIManager.Instance.CloseViewById((int)PanelDef.PauseView, true);
+        UIManager.Instance.ShowUIViewById((int)PanelDef.LevelSelectView, CanvasLayerOption.Game, (o2) => { }, "st_restart");
     }
 
     void LoadLoadingView(Action<object[]> onFinish)

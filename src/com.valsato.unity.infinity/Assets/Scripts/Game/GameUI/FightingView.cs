@@ -1,6 +1,5 @@
 using DG.Tweening;
 using G;
-using G.GameConfigTable;
 using G.Model;
 using G.UI;
 using System;

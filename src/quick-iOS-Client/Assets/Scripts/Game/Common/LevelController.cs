@@ -61,10 +61,10 @@ public class LevelController : Singleton<LevelController>
     {
         if (UIManager.Instance.GetUiView<FightingView>() != null)
         {
-            UIManager.Instance.CloseViewById(UIViewId.FightView);
+            UIManager.Instance.CloseViewById((int)PanelDef.FightingView);
             UnLoadCurLevel();
         }
-        UIManager.Instance.ShowUIViewById(UIViewId.HomeView);
+        UIManager.Instance.ShowUIViewById((int)PanelDef.MainView);
     }
 
     float timer;
@@ -592,7 +592,7 @@ public class LevelController : Singleton<LevelController>
         //卸载场景
         if (isReloadBg)
         {
-            UIManager.Instance.CloseViewById(UIViewId.PauseView);
+            UIManager.Instance.CloseViewById((int)PanelDef.PauseView);
             if (sceneBgObj != null)
             {
                 GameObject.DestroyImmediate(sceneBgObj);
@@ -746,7 +746,7 @@ public class LevelController : Singleton<LevelController>
     void ShowResumeDialog(GameOverState state)
     {
         SetHeroPauseState(true);
-        UIManager.Instance.ShowUIViewById(UIViewId.ResumeView, CanvasLayerOption.Overlay, (o)=>
+        UIManager.Instance.ShowUIViewById((int)PanelDef.ResumeView, CanvasLayerOption.Overlay, (o)=>
         {
             var results = UIManager.Instance.GetUiView<ResumeView>();
             if (results != null)

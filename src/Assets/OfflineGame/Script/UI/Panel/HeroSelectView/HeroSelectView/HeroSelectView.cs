@@ -186,7 +186,7 @@ public class HeroSelectView : G.UI.BaseView {
         bool isFight = selectHeroId == Singleton<G.Model.HeroDataMgr>.Instance.CurFightHeroId;
 
         imgLock.gameObject.SetActive(!isHave);
-        btnBuy.gameObject.SetActive(!isHave && heroConfig.getWayType == GetWayType.Gold && !isFight);
+        btnBuy.gameObject.SetActive(!isHave && heroConfig.getWayType == GetWayType.GoldBuy && !isFight);
         imgLevelLock.gameObject.SetActive(!isHave && heroConfig.getWayType == GetWayType.Level && !isFight);
         if (heroConfig.getWayType == GetWayType.Level) {
             txtLevelLock.text = heroConfig.getWayTypeDes;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using F;
 using F.Commercial;
-using Game;
 using G.UI;
 using UnityEngine;
 using UnityEngine.UI;
