@@ -44,7 +44,7 @@ public class AudioManager : F.MonoSingleton<AudioManager>
 
     void InitAudioOptionData()
     {
-        if (Singleton<DataSaver>.Instance.UnContainsKey("isMusic", "player"))
+        if (Singleton<DataSaver>.Instance.UnContainsKey("isMusicMute", "player"))
         {
             CreateAudioOptionData();
         }

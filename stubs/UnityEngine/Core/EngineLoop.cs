@@ -28,7 +28,6 @@ namespace UnityEngine
 
         // ---- registries ----
         internal static void Register(GameObject go) => gameObjects.Add(go);
-        internal static void Unregister(GameObject go) { }
         internal static void RegisterBehaviour(MonoBehaviour mb) => behaviours.Add(mb);
         internal static IEnumerable<GameObject> AllGameObjects() { for (int i = 0; i < gameObjects.Count; i++) if (!gameObjects[i].destroyed) yield return gameObjects[i]; }
         internal static IEnumerable<Object> LiveObjects(Type type, bool includeInactive)

@@ -147,7 +147,6 @@ namespace UnityEngine
             foreach (var c in components.ToArray()) if (!c.destroyed) c.DestroyComponent();
             destroyed = true;
             m_Transform.SetParentRaw(null);
-            EngineLoop.Unregister(this);
         }
     }
 }

@@ -84,9 +84,7 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
-    {
-    }
+    public class MeshCollider : Collider { }
 
     public struct ContactPoint
     {

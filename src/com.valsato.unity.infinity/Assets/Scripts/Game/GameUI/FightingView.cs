@@ -267,7 +267,7 @@ public class FightingView : BaseView
     }
     private void RefreshTime(float time)
     {
-        transInfoTimeScore.Find("Text_time").GetComponent<Text>().text = "0" + ((int)(time / 60)).ToString("f0") + ":" + (time % 60).ToString("f0");
+        transInfoTimeScore.Find("Text_time").GetComponent<Text>().text = "0" + (int)(time + 0.5f) / 60 + ":" + ((int)(time + 0.5f) % 60).ToString("00");
     }
 
     private void RefreshScore(int playerScore, int aiScore)
