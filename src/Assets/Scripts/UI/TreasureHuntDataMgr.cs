@@ -81,6 +81,7 @@ public class TreasureHuntDataMgr : Singleton<TreasureHuntDataMgr>
     {
         HuntCount += 1;
         DataSaver.Instance.CacheData(HuntCount, "huntCount", "treasureHunt");
+        DataSaver.Instance.Flush();
 
         int index = GetTreasureHuntRewardIndex();
 

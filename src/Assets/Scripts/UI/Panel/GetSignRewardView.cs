@@ -57,6 +57,7 @@ public class GetSignRewardView : BaseView
     private void ShowSignReward(int dayIndx)
     {
         SignInConfig signInConfig = SignInDataMgr.Instance.GetSignInConfig(dayIndx);
+        txtLottery.text = "";
         if (signInConfig.RewadLottery > 0)
         {
             txtLottery.text = $"抽奖机会x{signInConfig.RewadLottery}";

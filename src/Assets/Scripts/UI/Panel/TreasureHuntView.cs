@@ -48,9 +48,13 @@ public class TreasureHuntView : BaseView
         Singleton<Notification>.Instance.RegistNotice("AddHero", AcceptEvent);
     }
 
+    // 从英雄界面打开时，由英雄界面弹出获得英雄
     private void AcceptEvent(string messageName, object[] content)
     {
-        UIManager.Instance.ShowUIViewByDef(PanelDef.GetNewHeroView, CanvasLayerOption.Overlay, null, content);
+        if (origin == TreasureHuntView0rigin.Main)
+        {
+            UIManager.Instance.ShowUIViewByDef(PanelDef.GetNewHeroView, CanvasLayerOption.Overlay, null, content);
+        }
     }
 
     private void RefreshPrizes()
