@@ -29,6 +29,7 @@ namespace Archer.Tests
         {
             initialStatics ??= ReadStatics();
             EngineLoop.Reset();
+            UnityEngine.AddressableAssets.Addressables.ClearCache();   // configs the last game changed
             ResetStatics();
             GameServer.DayOffset = 0;
             return Host.Game.Boot(saveDir ?? NewSaveDir());

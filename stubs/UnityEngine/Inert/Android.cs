@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        static readonly System.Random random = new System.Random();
         protected readonly string className;
 
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
@@ -34,7 +33,7 @@ namespace UnityEngine
             {
                 case "getEzValue": result = args != null && args.Length > 2 ? args[2] : null; break;
                 case "getToken": result = ""; break;
-                case "rollTreasure": result = random.Next(1001, 1009); break;
+                case "rollTreasure": result = UnityEngine.Random.Range(1001, 1009); break;
             }
             if (result == null) return default(T);
             return result is T t ? t : (T)Convert.ChangeType(result, typeof(T), CultureInfo.InvariantCulture);

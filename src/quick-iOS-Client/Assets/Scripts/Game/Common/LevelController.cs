@@ -667,7 +667,7 @@ public class LevelController : Singleton<LevelController>
 
     public void TryUnUnLockNewLevel()
     {
-        if (IsShouldUnlockGroup())
+        if (IsShouldUnlockGroup() && GetLevelGroupConfigById(curSubLevelConfig.levelGroupID + 1) != null)
         {
             PlayerPrefs.SetInt("isUnlockNewScene",curSubLevelConfig.levelGroupID + 1);
             Singleton<PlayerInfo>.Instance.SetUnlockGroupLevel(curSubLevelConfig.levelGroupID + 1);
