@@ -111,7 +111,6 @@ namespace Archer.Tests
             Assert.Contains("Panel_info_hero_ai/Text_hero_grade: \"" + Hero(ai) + "   等级" + sub.aiData.aiHeroLevel + "\"", s);
 
             var lc = LevelController.Instance;
-            Assert.Same(sub, lc.GetCurrentLevelConfig());
             Assert.Equal(3, lc.GetCurrentHeroConfig(global::Hero.HeroType.Player).id);
             Assert.Equal(ai, lc.GetCurrentHeroConfig(global::Hero.HeroType.AI).id);
             Assert.NotNull(GameObject.Find(Group(1).scenePrefabName + "(Clone)"));

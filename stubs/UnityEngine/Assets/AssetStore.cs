@@ -280,6 +280,8 @@ namespace UnityEngine
             if (t == typeof(Vector2)) return new Vector2(At(0), At(1));
             if (t == typeof(Vector3)) return new Vector3(At(0), At(1), At(2));
             if (t == typeof(Color)) return new Color(At(0), At(1), At(2), At(3, 1));
+            if (t == typeof(AnimationCurve))   // keys as 'time,value | time,value'
+                return new AnimationCurve(s.Split(" | ").Select(k => k.Split(',')).Select(k => new Keyframe(float.Parse(k[0], Inv), float.Parse(k[1], Inv))).ToArray());
             if (t.GetConstructor(new[] { typeof(string) }) is ConstructorInfo ctor) return ctor.Invoke(new object[] { s });
             throw new FormatException($"cannot read '{s}' as {t.Name}");
         }

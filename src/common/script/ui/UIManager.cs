@@ -141,6 +141,7 @@ System.Action<object[]> callBack = null, params object[] parms)
             {
                 m_cacheViews[viewId].parms = parms;
                 this.ShowUIView(m_cacheViews[viewId], parent);
+                callBack?.Invoke(parms);
             }
             else
             {

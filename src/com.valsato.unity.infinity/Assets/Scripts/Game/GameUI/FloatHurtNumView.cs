@@ -48,6 +48,7 @@ public class FloatHurtNumView : BaseView
             animationDestPosition = startPos + offset;
             target.transform.position = startPos;
             target.SetActive(true);
+            Fade(1f);
         }
 
         public void SetNumber(int number)
