@@ -35,6 +35,18 @@ namespace Archer.Tests
             return Host.Game.Boot(saveDir ?? NewSaveDir());
         }
 
+        // A tap through the host that must not be refused; whether a node shows; a node's text.
+        public static string Click(string path)
+        {
+            string output = Host.Game.Run("click " + path);
+            Assert.DoesNotContain("refused", output);
+            Assert.DoesNotContain("no such node", output);
+            return output;
+        }
+
+        public static bool Shown(string path) => Host.Game.Find(path) is GameObject go && go.activeInHierarchy;
+        public static string Text(string path) => Host.Game.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+
         // The game's static fields (singletons' instances, UIManager's caches, ...) as they were before any game ran.
         static List<(FieldInfo, object, bool)> ReadStatics()
         {

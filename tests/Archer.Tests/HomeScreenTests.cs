@@ -4,6 +4,7 @@ using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Archer.Tests.GameFixture;
 
 namespace Archer.Tests
 {
@@ -29,16 +30,6 @@ namespace Archer.Tests
             Assert.True(Shown("HeroSelectView"));
         }
 
-        static string Click(string path)
-        {
-            string output = Game.Run("click " + path);
-            Assert.DoesNotContain("refused", output);
-            Assert.DoesNotContain("no such node", output);
-            return output;
-        }
-
-        static bool Shown(string path) => Game.Find(path) is GameObject go && go.activeInHierarchy;
-        static string Text(string path) => Game.Find(path).GetComponent<Text>().text;
         static HeroConfig Config(int id) => HeroDataMgr.Instance.GetHeroConfig(id);
         static int Gold => PlayerInfo.Instance.Gold;
 

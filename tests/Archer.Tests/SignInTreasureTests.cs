@@ -7,6 +7,7 @@ using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Archer.Tests.GameFixture;
 
 namespace Archer.Tests
 {
@@ -57,16 +58,6 @@ namespace Archer.Tests
             return UIManager.Instance.GetUiView<TreasureHuntView>();
         }
 
-        static string Click(string path)
-        {
-            string output = Game.Run("click " + path);
-            Assert.DoesNotContain("refused", output);
-            Assert.DoesNotContain("no such node", output);
-            return output;
-        }
-
-        static bool Shown(string path) => Game.Find(path) is GameObject go && go.activeInHierarchy;
-        static string Text(string path) => Game.Find(path).GetComponent<Text>().text;
         static int Gold => PlayerInfo.Instance.Gold;
         static int RewardGold(int day) => SignInDataMgr.Instance.GetSignInConfig(day).RewardGold;
         static bool Has(int hero) => HeroDataMgr.Instance.GetIsHasHero(hero);
