@@ -106,12 +106,12 @@ public class TreasureHuntView : BaseView
         switch (config.TeasureHuntType)
         {
             case TreasureHuntType.Gold:
-                UIManager.Instance.ShowUIViewByDef(PanelDef.GetTreasureHuntView, CanvasLayerOption.UIEffect, null,
-                    GetTreasureHuntView.GetTreasureHuntViewType.Coin, config.Value, config.Id);
-                break;
             case TreasureHuntType.Lottory:
+                var viewType = config.TeasureHuntType == TreasureHuntType.Gold
+                    ? GetTreasureHuntView.GetTreasureHuntViewType.Coin
+                    : GetTreasureHuntView.GetTreasureHuntViewType.Lottery;
                 UIManager.Instance.ShowUIViewByDef(PanelDef.GetTreasureHuntView, CanvasLayerOption.UIEffect, null,
-                    GetTreasureHuntView.GetTreasureHuntViewType.Lottery, config.Value, config.Id);
+                    viewType, config.Value, config.Id);
                 break;
             case TreasureHuntType.hero:
                 HeroDataMgr.Instance.AddHero(config.Value, RewardHeroGetWayType.Exchange);
