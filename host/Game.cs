@@ -50,8 +50,9 @@ namespace Host
                     case "click": Click(command.Trim().Substring(5).Trim()); break;
                     case "drag" when a.Length == 5: Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
                     case "wait" when a.Length == 2: EngineLoop.RunSeconds(F(a[1])); break;
+                    case "phone" when a.Length == 2 || a.Length == 3: Phone(a[1], a.Length == 3 ? a[2] : ""); break;
                     case "quit": Ended = true; return;
-                    default: Console.WriteLine("commands: show | click PATH | drag X1 Y1 X2 Y2 | wait SECONDS | quit"); return;
+                    default: Console.WriteLine("commands: show | click PATH | drag X1 Y1 X2 Y2 | wait SECONDS | phone METHOD [ARG] | quit"); return;
                 }
                 Frames(FramesAfterCommand);
                 if (Application.quitRequested) { Ended = true; Console.WriteLine("(the game quit)"); }
@@ -207,6 +208,14 @@ namespace Host
             }
             Input.SetMouse(false, new Vector3(x2, y2, 0));
             EngineLoop.Frame();
+        }
+
+        // A call from the phone into the game (DataStatistics' *_A2U handlers), as the Android stand-in sends its ad answer.
+        // Ad results stay the ad stand-in's own answer.
+        static void Phone(string method, string arg)
+        {
+            if (method.StartsWith("AdResult")) Console.WriteLine("refused: " + method + ": ad results come from the ad stand-in only");
+            else AndroidJavaObject.SendToGame("DataStatistics", method, arg);
         }
 
         // Runs a step with Console.Out copied into a buffer; returns the copy.

@@ -48,15 +48,16 @@ namespace UnityEngine
         public T Get<T>(string fieldName) => GetStatic<T>(fieldName);
         public void Dispose() { }
 
-        // Like UnitySendMessage from Java: call a method by name on the live component of that type.
-        static void SendToGame(string typeName, string method, string arg)
+        // Like UnitySendMessage from Java: call a method by name, with one string or none, on the live component of that type.
+        public static void SendToGame(string typeName, string method, string arg)
         {
             foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (mb == null || mb.GetType().Name != typeName) continue;
-                var m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
+                var m = mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FirstOrDefault(x => x.Name == method &&
+                    (x.GetParameters().Length == 0 || x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType == typeof(string)));
                 if (m == null) continue;
-                try { m.Invoke(mb, new object[] { arg }); }
+                try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { arg }); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
                 return;
             }
