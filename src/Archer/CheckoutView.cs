@@ -43,11 +43,19 @@ public class CheckoutView : MonoBehaviour
     private void OnEnable()
     {
         Singleton<Notification>.Instance.RegistNotice("ChangeHero", AcceptEvent);
+        Singleton<Notification>.Instance.RegistNotice("AddHero", OnHeroAdded);
     }
 
     private void OnDisable()
     {
         Singleton<Notification>.Instance.RemoveNotice("ChangeHero", AcceptEvent);
+        Singleton<Notification>.Instance.RemoveNotice("AddHero", OnHeroAdded);
+    }
+
+    //结算界面打开时得到的英雄（如寻宝）：列表随之刷新
+    private void OnHeroAdded(string messageName, object[] content)
+    {
+        RefreshView();
     }
 
     private void AcceptEvent(string messageName, object[] content)

@@ -170,7 +170,7 @@ namespace Archer.Tests
         }
 
         [Fact]
-        public void WhatNext_ContinueOpensTheNewestLevel_RetryRestartsThisLevel_HomeReturnsHome()
+        public void WhatNext_ContinueOpensTheNewestLevel_RetryRestartsThisLevel_HomeAndThePhonesGotoGameReturnHome()
         {
             Home();
             StartNewest();
@@ -198,10 +198,17 @@ namespace Archer.Tests
             string s2 = Game.Run("show");
             Assert.DoesNotContain("FightingView", s2);
             Assert.Contains("click MainView/btnCheckpoint", s2);
+
+            StartNewest();
+            End(LevelController.GameOverState.Win);
+            DataStatistics.Instance.GotoGame_A2U();   // the phone, back from its lottery screen
+            Assert.DoesNotContain("FightingView", Game.Run("show"));
+            StartNewest();
+            Assert.DoesNotContain("CheckoutView_sub", Game.Run("show"));
         }
 
         [Fact]
-        public void AfterAPass_LotteryChanceThenTreasureHunt_TreasureHuntFiveTimesADay()
+        public void AfterAPass_LotteryChanceThenTreasureHunt_AHeroWonThereJoinsTheList_FiveTimesADay()
         {
             Home();
             for (int i = 0; i < 4; i++) TreasureHuntDataMgr.Instance.ShowFightHeroView();   // shown four times today
@@ -219,7 +226,11 @@ namespace Archer.Tests
             s = Game.Run("show");
             Assert.DoesNotContain("LotteryChance", s);
             Assert.Contains("click TreasureHuntView/btnHunt", s);
+            UIManager.Instance.GetUiView<TreasureHuntView>().OnTreasureHuntTest(4);   // hero 5
+            Game.Run("click GetNewHeroView/Canvas/btnGet");
             Game.Run("click TreasureHuntView/btnClose");
+            Game.Run("click " + Heroes + "hero5/btnChange");
+            Assert.Equal(5, HeroDataMgr.Instance.CurFightHeroId);
 
             Retry();
             End(LevelController.GameOverState.Fail);

@@ -304,17 +304,25 @@ namespace Archer.Tests
         }
 
         [Fact]
-        public void PhoneCalls_GotoGameClosesTheFightToHome_RewardCoinAddsGold()
+        public void PhoneCalls_FromTheHost_RewardCoinAddsGold_GotoGameClosesTheFightToHome()
         {
             Fight();
             int gold = PlayerInfo.Instance.Gold;
-            DataStatistics.Instance.RewardCoin_A2U("500");
+            Game.Run("phone RewardCoin_A2U 500");
             Assert.Equal(gold + 500, PlayerInfo.Instance.Gold);
-            DataStatistics.Instance.GotoGame_A2U();
+            Assert.Contains("refused", Game.Run("phone AdResultSuccess_A2U 402103"));   // ads stay unwatched
+            Game.Run("phone GotoGame_A2U");
             Game.Run("wait 1");
             Assert.Null(UIManager.Instance.GetUiView<FightingView>());
             Assert.Null(GameObject.Find("Scene_1(Clone)"));
             Assert.Contains("\nMainView\n", Game.Run("show").Replace("\r", ""));
+
+            Game.Run("click MainView/btnCheckpoint");
+            Game.Run("click LevelSelectView/preStartPanel/bottom/start_game");
+            Game.Run("wait 4");
+            Game.Run(BodyShot);
+            Game.Run("wait 2");
+            Assert.NotEqual(Sub.aiData.hp + "/" + Sub.aiData.hp, Hp("_ai"));
         }
 
         [Fact]
@@ -355,35 +363,52 @@ namespace Archer.Tests
             }
         }
 
-        [Fact]
-        public void CardsOpen1_2sIntoLevelTwoPausingTheFight_ACardApplies_AndOpenFreshInTheNextFight()
+        // Quits this fight and starts level 2 again.
+        static void Refight()
         {
-            Fight(level: 2);
-            string s = Game.Run("show");
-            Assert.Equal(3, Regex.Matches(s, "click SkillSelectView/Panel_skill_list/skill_list/card").Count);
-            Assert.Equal(LevelController.GameState.Pause, LevelController.gameState);
-            int attack = Player.GetHeroAttackValue(Hero.BodyPart.Body_Top), hp = Player.GetHeroMaxHp();
-            Game.Run("click SkillSelectView/Panel_skill_list/skill_list/card");
-            Game.Run("click SkillSelectView/Panel_double_chance/Text_normal");
-            Assert.Null(UIManager.Instance.GetUiView<SkillSelectView>());
-            Assert.Equal(LevelController.GameState.Gaming, LevelController.gameState);
-            var card = SkillSelectController.Instance.selectedSkills.Single();
-            Assert.Contains(card.enhanceDes, s);
-            Game.Run("wait 1");
-            CheckCardApplied(card, attack, hp, 3);
-
             Game.Run("click FightingView/Panel_return");
             Game.Run("click FightingView/Panel_back_ensure/Button_ensure");
             Game.Run("click MainView/btnCheckpoint");
             Game.Run("click LevelSelectView/scrollViewLevelSub/Viewport/Content/level2");
             Game.Run("click LevelSelectView/preStartPanel/bottom/start_game");
             Game.Run("wait 4");
-            Assert.Equal(LevelController.GameState.Pause, LevelController.gameState);   // the cached view opened its cards again
+            Assert.Equal(LevelController.GameState.Pause, LevelController.gameState);
+        }
+
+        static void TakeAll(int attack, int hp)
+        {
             Game.Run("click SkillSelectView/Panel_skill_list/Button_all");
             Game.Run("click SkillSelectView/Panel_double_chance/Button_double");
             Game.Run("wait 1");
+            Assert.Null(UIManager.Instance.GetUiView<SkillSelectView>());
             Assert.Equal(3, SkillSelectController.Instance.selectedSkills.Count);
             foreach (var c in SkillSelectController.Instance.selectedSkills) CheckCardApplied(c, attack, hp, 3);
+        }
+
+        [Fact]
+        public void CardsOpen1_2sIntoLevelTwoPausingTheFight_AndWorkInEachFightAsInTheFirst()
+        {
+            Fight(level: 2);
+            string s = Game.Run("show");
+            Assert.Equal(3, Regex.Matches(s, "click SkillSelectView/Panel_skill_list/skill_list/card").Count);
+            Assert.Equal(LevelController.GameState.Pause, LevelController.gameState);
+            int attack = Player.GetHeroAttackValue(Hero.BodyPart.Body_Top), hp = Player.GetHeroMaxHp();
+            TakeAll(attack, hp);
+
+            Refight();
+            Game.Run("click SkillSelectView/Panel_skill_list/skill_list/card");
+            s = Game.Run("show");
+            Assert.Single(Regex.Matches(s, "Panel_get_list_des/des[^/]*/Text_title"));
+            Assert.Contains("click SkillSelectView/Panel_double_chance/Button_double", s);
+            Game.Run("click SkillSelectView/Panel_double_chance/Text_normal");
+            Assert.Equal(LevelController.GameState.Gaming, LevelController.gameState);
+            var card = SkillSelectController.Instance.selectedSkills.Single();
+            Assert.Contains(card.enhanceDes, s);
+            Game.Run("wait 1");
+            CheckCardApplied(card, attack, hp, 3);
+
+            Refight();
+            TakeAll(attack, hp);
         }
 
         // Waits out the skill's cool-down (the AI missing meanwhile), then taps the skill button.

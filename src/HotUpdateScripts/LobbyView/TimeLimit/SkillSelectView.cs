@@ -96,7 +96,7 @@ public class SkillSelectView : BaseView
 
     private void Close()
     {
-        UIManager.Instance.CloseViewById(19);
+        UIManager.Instance.CloseViewById(19, true);
         Singleton<LevelController>.Instance.SetHeroPauseState(false);
     }
 

@@ -61,7 +61,7 @@ public class LevelController : Singleton<LevelController>
     {
         if (UIManager.Instance.GetUiView<FightingView>() != null)
         {
-            UIManager.Instance.CloseViewById((int)PanelDef.FightingView);
+            UIManager.Instance.CloseViewById((int)PanelDef.FightingView, true);
             UnLoadCurLevel();
         }
         UIManager.Instance.ShowUIViewById((int)PanelDef.MainView);
