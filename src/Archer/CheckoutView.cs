@@ -64,7 +64,10 @@ public class CheckoutView : MonoBehaviour
         {
             UIManager.Instance.ShowUIViewByDef(PanelDef.GetNewHeroView, CanvasLayerOption.Overlay, null, content);
         }
-        RefreshView();
+        else
+        {
+            RefreshView();   //AddHero 已由 OnHeroAdded 刷新
+        }
     }
 
     private void Update()
