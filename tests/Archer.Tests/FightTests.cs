@@ -400,7 +400,9 @@ namespace Archer.Tests
             s = Game.Run("show");
             Assert.Single(Regex.Matches(s, "Panel_get_list_des/des[^/]*/Text_title"));
             Assert.Contains("click SkillSelectView/Panel_double_chance/Button_double", s);
+            Assert.Contains("click SkillSelectView/Panel_double_chance/Text_normal", s);
             Game.Run("click SkillSelectView/Panel_double_chance/Text_normal");
+            Assert.Null(UIManager.Instance.GetUiView<SkillSelectView>());
             Assert.Equal(LevelController.GameState.Gaming, LevelController.gameState);
             var card = SkillSelectController.Instance.selectedSkills.Single();
             Assert.Contains(card.enhanceDes, s);
