@@ -136,7 +136,7 @@ public static class Utils
     {
         var token = DataStatistics.Instance.GetToken();
         var url =
-            $"http://api.game-service.example/yellowpage_v3/matrix_general/pixel_paint/price/award?_token={token}";
+            $"https://api.game-service.example/yellowpage_v3/matrix_general/pixel_paint/price/award?_token={token}";
 
         var md5 = Utils.GetMd5String(content);
 

@@ -91,7 +91,7 @@ public class ControlConfig
     {
         get
         {
-            return "http://config.example/matrix_general/config";
+            return "https://config.example/matrix_general/config";
         }
     }
 }
