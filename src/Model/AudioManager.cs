@@ -154,6 +154,10 @@ public class AudioManager : F.MonoSingleton<AudioManager>
         {
             audioSource.mute = isMute;
         }
+        foreach (var audioSource in soundSourcePoolPlaying)
+        {
+            audioSource.mute = isMute;
+        }
         voiceSource.mute = isMute;
     }
     public void SetMusic(bool isMute)

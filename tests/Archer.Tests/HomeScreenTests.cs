@@ -201,7 +201,13 @@ namespace Archer.Tests
             string save = GameFixture.NewSaveDir();
             Home(save);
             Click("MainView/RightTop/btnOption");
-            foreach (var toggle in new[] { "btnMusic", "btnSound", "btnDir", "btnShock" }) Click("OptionView/" + toggle);
+            var audio = MonoSingleton<AudioManager>.Instance;
+            foreach (var toggle in new[] { "btnMusic", "btnSound", "btnDir", "btnShock" })
+            {
+                audio.playSound("jinbi");   // a sound playing as the toggle is tapped
+                Click("OptionView/" + toggle);
+            }
+            Assert.All(audio.GetComponents<AudioSource>(), s => Assert.True(s.mute));
             Assert.Contains("[android] openUrl(\"http://cdn.example/web_site/archers_war/privacy_policy.html\")", Click("OptionView/btnPrivacy"));
             Click("OptionView/btnClose");
 
