@@ -54,9 +54,12 @@ public class Scheduler : Singleton<Scheduler>
         var curTime = allAction.Count;
         if (curTime > 0)
         {
+            var actions = allAction.ToArray();
             for (var i = curTime - 1; i >= 0; i--)
             {
-                var ser = allAction[i];
+                var ser = actions[i];
+                if (!allAction.Contains(ser))
+                    continue;
                 if (ser.useFrame)
                 {
                     ser.frameCounter--;
@@ -71,7 +74,7 @@ public class Scheduler : Singleton<Scheduler>
                             if (ser.repeat > 0)
                                 ser.frameCounter = ser.frame;
                             else
-                                allAction.RemoveAt(i);
+                                allAction.Remove(ser);
                         }
                     }
                 }
@@ -88,7 +91,7 @@ public class Scheduler : Singleton<Scheduler>
                             {
                                 ser.repeat--;
                                 if (ser.repeat == 0)
-                                    allAction.RemoveAt(i);
+                                    allAction.Remove(ser);
                             }
                             else
                                 allAction.Remove(ser);

@@ -539,8 +539,11 @@ namespace Archer.Tests
         {
             Fight(hero: 7);
             Cast();
+            System.Action once = null;   // a one-shot timer that unregisters itself as it fires, beside the skill's timer
+            once = () => Singleton<Scheduler>.Instance.UnRegTimer(once);
+            Singleton<Scheduler>.Instance.AddTimer(once, 0.1f, false, 1);
             Assert.NotNull(Player.spineAnimation.GetComponent<SphereCollider>());
-            Game.Run("wait 1.5");
+            Assert.DoesNotContain("[error]", Game.Run("wait 1.5"));
             var data = Cfg(Hero.HeroType.Player).skillData;
             int hurt = (int)(Sub.aiData.hp * data.skillBuffFactor) - Cfg(Hero.HeroType.AI).defendValue;
             Assert.Equal(Sub.aiData.hp - hurt + "/" + Sub.aiData.hp, Hp("_ai"));
