@@ -35,7 +35,7 @@ namespace  F{
 
         public static void InstantiateAsync(string address, Action<GameObject> callBack = null)
         {
-            if (string.IsNullOrEmpty(address) || callBack == null) return;
+            if (string.IsNullOrEmpty(address)) return;
             Addressables.InstantiateAsync(address).Completed += (go)=>callBack?.Invoke(go.Result);
         }
 
