@@ -34,6 +34,12 @@ namespace Archer.Tests
             Assert.DoesNotContain("click " + AgreePath, Game.Run("show"));
             Game.Run("wait 4");
             Assert.Contains("MainView", Game.Run("show"));
+
+            System.IO.File.WriteAllText(System.IO.Path.Combine(save, "player_data_cache.json"), "{\n  \"player\": {");   // a write cut short
+            GameFixture.Boot(save);
+            Game.Run("click " + AgreePath);   // the lost save asks again, as a first start does
+            Game.Run("wait 4");
+            Assert.Contains("MainView", Game.Run("show"));
         }
     }
 }

@@ -37,7 +37,17 @@ public class DataSaver : Singleton<DataSaver>
             var json = File.ReadAllText(saveFilePath);
             if (!string.IsNullOrEmpty(json))
             {
-                dataRoot = MyJson.MyJson.Parse(json) as JsonNode_Object;
+                try
+                {
+                    dataRoot = MyJson.MyJson.Parse(json) as JsonNode_Object;
+                }
+                catch (System.Exception)
+                {
+                }
+                if (dataRoot == null)
+                {
+                    dataRoot = new JsonNode_Object();
+                }
             }
             else
             {
@@ -162,5 +172,6 @@ public class DataSaver : Singleton<DataSaver>
         {
             File.Delete(saveFilePath);
         }
+        dataRoot = new JsonNode_Object();
     }
 }
