@@ -48,8 +48,8 @@ namespace Host
                     case "": return;
                     case "show": Show(); break;
                     case "click": Click(command.Trim().Substring(5).Trim()); break;
-                    case "drag" when a.Length == 5: Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
-                    case "wait" when a.Length == 2: EngineLoop.RunSeconds(F(a[1])); break;
+                    case "drag" when a.Length == 5 && a.Skip(1).All(IsNumber): Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
+                    case "wait" when a.Length == 2 && IsNumber(a[1]): EngineLoop.RunSeconds(F(a[1])); break;
                     case "phone" when a.Length == 2 || a.Length == 3: Phone(a[1], a.Length == 3 ? a[2] : ""); break;
                     case "quit": Ended = true; return;
                     default: Console.WriteLine("commands: show | click PATH | drag X1 Y1 X2 Y2 | wait SECONDS | phone METHOD [ARG] | quit"); return;
@@ -60,6 +60,7 @@ namespace Host
         }
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+        static bool IsNumber(string s) => float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _);
 
         static void Frames(int n)
         {

@@ -21,6 +21,7 @@ namespace Archer.Tests
             Assert.Contains("MainView", screen);
             Assert.Contains(HeroDataMgr.Instance.GetHeroConfig(HeroDataMgr.Instance.CurFightHeroId).name, screen);
             Assert.Contains("\"10万\"", screen);
+            Assert.Contains("commands:", Game.Run("wait x"));
         }
 
         [Fact]
