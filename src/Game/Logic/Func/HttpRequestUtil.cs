@@ -8,7 +8,7 @@ public class HttpRequestUtil : F.MonoSingleton<HttpRequestUtil>
     IEnumerator StartRequest(string url, Action<bool, byte[]> back, string method = "GET", bool useTimeStamp = true,
         byte[] upLoadData = null, params string[] paramData)
     {
-        url = url + "?" + ConvertStringsToUrlParam(paramData) + (useTimeStamp ? "&time=" + DateTime.Now.Second : "");
+        url = url + "?" + ConvertStringsToUrlParam(paramData) + (useTimeStamp ? "&time=" + DateTimeOffset.Now.ToUnixTimeSeconds() : "");
         UnityWebRequest unityWeb = new UnityWebRequest(url, method);
         if (upLoadData != null)
             unityWeb.uploadHandler = new UploadHandlerRaw(upLoadData);
@@ -25,6 +25,7 @@ public class HttpRequestUtil : F.MonoSingleton<HttpRequestUtil>
                 Debug.Log("url:" + url);
             }
         }
+        unityWeb.Dispose();
     }
 
     public void Requset(string url, Action<bool, byte[]> back, string method = "GET", bool useTimeStamp = true,
@@ -45,7 +46,7 @@ public class HttpRequestUtil : F.MonoSingleton<HttpRequestUtil>
                     ret += strs[index] + "=" + strs[index + 1] + "&";
                 }
             }
-            return ret.Substring(0,ret.Length-1);
+            return ret.Length > 0 ? ret.Substring(0,ret.Length-1) : ret;
         }
 
         return "";
