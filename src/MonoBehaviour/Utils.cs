@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -177,8 +178,8 @@ public static class Utils
 
     public static string Vector3ToString(Vector3 position)
     {
-        return string.Format("{0},{1},{2}", position.x.ToString("f2"), position.y.ToString("f2"),
-            position.z.ToString("f2"));
+        return string.Format("{0},{1},{2}", position.x.ToString("f2", CultureInfo.InvariantCulture), position.y.ToString("f2", CultureInfo.InvariantCulture),
+            position.z.ToString("f2", CultureInfo.InvariantCulture));
     }
 
     public static Vector3 StringToVector3(string s)
@@ -186,9 +187,9 @@ public static class Utils
         if (string.IsNullOrEmpty(s))
             return Vector3.zero;
         var pos = s.Split(',');
-        float.TryParse(pos[0], out var x);
-        float.TryParse(pos[1], out var y);
-        float.TryParse(pos[2], out var z);
+        float.TryParse(pos[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x);
+        float.TryParse(pos[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y);
+        float.TryParse(pos[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var z);
         return new Vector3(x, y, z);
     }
 
