@@ -306,6 +306,7 @@ namespace G.Model
             toDay = toDay.AddDays(1);
             var str = $"{toDay.Year},{toDay.Month},{toDay.Day}";
             DataSaver.Instance.CacheData(str, "today", "signInData");
+            IsPopUped = false;
             DataSaver.Instance.CacheData(false, "popUped", "signInData");
             DataSaver.Instance.Flush();
             CheckRestSignTime();
