@@ -107,6 +107,8 @@ public class AudioManager : F.MonoSingleton<AudioManager>
             }
             AssetLoader.Instance.LoadAssetASyncByAddressable<AudioClip>(soundName, (ac, handle) =>
             {
+                if (soundHandleCache.TryGetValue(soundName, out var loadedHandle))
+                    AssetLoader.Instance.ReleaseLoadedHandle(loadedHandle);
                 soundHandleCache[soundName] = handle;
                 playSoundAction.Invoke(ac);
             });
