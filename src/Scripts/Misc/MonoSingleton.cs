@@ -32,6 +32,9 @@ namespace F{
       }
 
       public virtual void OnDestroy(){
+      }
+
+      protected virtual void OnApplicationQuit(){
          applicationIsQuitting = true;
       }
    }
