@@ -216,10 +216,15 @@ namespace  G.Model.Config{
                                         var dataBytes = File.ReadAllBytes(path);
                                         OnConfigDataLoad(dataBytes);
                                     }
+                                    else{
+                                        LoadLocalConfig();
+                                    }
                                 }
                                 else{
                                     HttpRequestUtil.Instance.Requset(configLoadUrl, (bool bb, byte[] data) =>{
                                         if (bb){
+                                            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, Path.GetFileName(configLoadUrl)), data);
+                                            PlayerPrefs.SetString(timeStampKey, conFigTimeStamp);
                                             OnConfigDataLoad(data);
                                         }
                                         else{
