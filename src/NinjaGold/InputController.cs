@@ -90,6 +90,7 @@ public class InputController : Singleton<InputController>
             mouseDownState = true;
             downPosScreen = Input.mousePosition;
             downPos = camMain.ScreenToWorldPoint(downPosScreen);
+            force = 0;    // 每次按下重新蓄力，不沿用上一次的力度
             playPreSoundState = true;
         }
         else if (mouseDownState && Input.GetMouseButton(0))

@@ -97,6 +97,12 @@ namespace Archer.Tests
             Assert.False(Active("FightingView/bg/Image_force_bg"));
             Assert.Single(Object.FindObjectsOfType<Weapon>());
             Assert.Equal(2, Weapons());
+
+            Input.SetMouse(true, new Vector3(600, 400, 0));   // a tap released with no drag frame
+            EngineLoop.Frame();
+            Input.SetMouse(false, new Vector3(600, 400, 0));
+            EngineLoop.Frame();
+            Assert.Equal(2, Weapons());
         }
 
         [Fact]
