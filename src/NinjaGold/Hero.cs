@@ -469,6 +469,11 @@ public class Hero
         isDead = true;
         lives--;
         rebornTimer = RebornDelay;
+        foreach (IBuff buff in buffs.FindAll(b => b.IsNeedControllAnimation()))   // 眩晕随死亡结束，死亡动作不被锁住
+        {
+            buff.Exit();
+            buffs.Remove(buff);
+        }
         PlayAnimation("die", false, true, 0.1f, 0);
         AudioManager.Instance.playSound(cfg.soundDie);
 
@@ -771,7 +776,7 @@ public class Hero
         if (!spineAnimation) return;
         switch (type)
         {
-            case BuffType.Vertigo: buffs.Add(new BuffImplVertigo(this, duration, effectName)); break;
+            case BuffType.Vertigo: if (!isDead) buffs.Add(new BuffImplVertigo(this, duration, effectName)); break;   // 死后（如致命一击带眩晕）不再眩晕
             case BuffType.Effect: buffs.Add(new BuffImplEffect(this, duration, effectName)); break;
             case BuffType.DirectHurt: buffs.Add(new BuffImplDirectHurt(this, duration, effectName, factor)); break;
             case BuffType.Invincible: buffs.Add(new BuffImplInvincible(this, duration, effectName)); break;

@@ -571,6 +571,13 @@ namespace Archer.Tests
             Assert.Equal(weapons, Weapons("_ai"));   // no throw while stunned
             Game.Run("wait " + Cfg(Hero.HeroType.Player).skillData.skillBuffDuration);
             Assert.Equal(1, Ai.spineAnimation.state.GetCurrent(0).TimeScale);
+
+            Ai.AddBuff(BuffType.Vertigo, 3, null);   // killed while stunned, by a stunning hit: the death plays
+            Ai.OnHited(Hero.BodyPart.Head, 9999);
+            Ai.AddBuff(BuffType.Vertigo, 3, null);
+            Game.Run("wait 0.5");
+            Assert.Equal("die", Ai.spineAnimation.state.GetCurrent(0).Animation.Name);
+            Assert.Equal(1, Ai.spineAnimation.state.GetCurrent(0).TimeScale);
         }
 
         [Fact]
