@@ -759,6 +759,11 @@ public class Hero
 
     public void ResumeHeroSkin()
     {
+        if (string.IsNullOrEmpty(cfg.skeletonDataAssetAddress))   // 没有地址：换回预制里自带的
+        {
+            spineAnimation.skeletonDataAsset = prefabCache[cfg.heroPrefabName].GetComponent<SkeletonAnimation>().skeletonDataAsset;
+            spineAnimation.Initialize(true);
+        }
         SetSkeleton(cfg.skeletonDataAssetAddress, sa => PlayIdle());
     }
 

@@ -521,6 +521,11 @@ namespace Archer.Tests
             Assert.NotNull(GameObject.Find(Cfg(Hero.HeroType.AI).weaponPrefabName + "(Clone)"));
             Game.Run("wait " + Cfg(Hero.HeroType.Player).skillData.skillDuaration);
             Assert.Equal(Cfg(Hero.HeroType.Player).skeletonDataAssetAddress, Player.spineAnimation.skeletonDataAsset.name);
+
+            Cfg(Hero.HeroType.Player).skeletonDataAssetAddress = "";   // a hero wearing its prefab's own spine data
+            Cast();
+            Game.Run("wait " + Cfg(Hero.HeroType.Player).skillData.skillDuaration);
+            Assert.Null(Player.spineAnimation.skeletonDataAsset);   // Hero_6.prefab's (none), not the enemy's
         }
 
         [Fact]
