@@ -35,6 +35,7 @@ public class SkillImplAttackEnhance : SkillBase
         if (effectWeaponObj)
         {
             F.AssetLoader.ReleaseInstance(effectWeaponObj);
+            effectWeaponObj = null;
         }
         owner.DequeWeaponDescriber();
     }

@@ -24,7 +24,7 @@ public class SkillImplHide : SkillBase
         SetColliderState(false);
         if (skillData.adddtionalBuff != BuffType.None)
         {
-            owner.AddBuff(BuffType.ResumeHP, skillData.skillBuffDuration, string.Empty, skillData.skillBuffFactor);
+            owner.AddBuff(skillData.adddtionalBuff, skillData.skillBuffDuration, string.Empty, skillData.skillBuffFactor);
         }
     }
     public override void OnExitSkill()

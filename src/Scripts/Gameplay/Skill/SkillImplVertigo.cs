@@ -40,6 +40,7 @@ public class SkillImplVertigo : SkillBase
         if (effectWeaponObj) //销毁缓存中已经释放的特效实例化对象，释放缓存池资源
         {
             AssetLoader.ReleaseInstance(effectWeaponObj, -1);
+            effectWeaponObj = null;
         }
         owner.DequeWeaponDescriber();
     }

@@ -25,6 +25,10 @@ public class SkillImplMultiWeapon : SkillBase
         weaponDescriber.additionalBuffEffectName = skillData.skillBuffName;
         weaponDescriber.additionalBuffDuration = skillData.skillBuffDuration;
         owner.EnqueWeaponDescriber(weaponDescriber);
+        if (effectWeaponObj)
+        {
+            F.AssetLoader.ReleaseInstance(effectWeaponObj);    // 上一次技能隐藏的特效
+        }
         Singleton<EffectController>.Instance.CreateEffect(skillData.skillEffectName, Vector3.zero, -1, g =>
         {
             this.effectWeaponObj = g;
