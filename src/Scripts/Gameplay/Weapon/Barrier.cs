@@ -23,6 +23,7 @@ public class Barrier : MonoBehaviour
     private Transform Target;
     private bool isHitPlay;
     private bool isHitAi;
+    private bool isHurtHero;    //已伤害过英雄：一次接触可能同时碰到几个部位的碰撞体
     private List<AsyncOperationHandle> loadHandles = new List<AsyncOperationHandle>(2);
 
     void Start()
@@ -43,7 +44,8 @@ public class Barrier : MonoBehaviour
         {
             MonoSingleton<AssetLoader>.Instance.LoadAssetASyncByAddressable<GameObject>("huoqiushouji", (shoujiEffect, loadHandle) =>
             {
-                loadHandles.Add(loadHandle);
+                if (this) loadHandles.Add(loadHandle);
+                else MonoSingleton<AssetLoader>.Instance.ReleaseLoadedHandle(loadHandle);    //障碍物已销毁，OnDestroy 不会再释放
                 Destroy(Instantiate(shoujiEffect, other.ClosestPoint(other.transform.position), Quaternion.identity), 1);
                 Destroy(other.gameObject);
                 if (gameObject)
@@ -52,8 +54,9 @@ public class Barrier : MonoBehaviour
                 }
             });
         }
-        else if (heroMono != null)
+        else if (heroMono != null && !isHurtHero)
         {
+            isHurtHero = true;
             heroMono.hero.OnHited(Hero.BodyPart.Body_Bottom, damageValue, other);
             Destroy(gameObject);
         }
