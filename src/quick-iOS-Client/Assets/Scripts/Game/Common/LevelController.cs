@@ -386,6 +386,7 @@ public class LevelController : Singleton<LevelController>
             AssetLoader.Instance.LoadAssetASyncByAddressable<GameObject>(curSubLevelConfig.barrierName,
             (prefab, loadHandle) =>
             {
+                AssetLoader.Instance.ReleaseLoadedHandle(barrierLoadHande);    //计时再到时上一次加载还没完成：放掉先存的那个
                 barrierLoadHande = loadHandle;
                 GameObject barner =
                     UnityEngine.Object.Instantiate(barrierLoadHande.Result as GameObject, spawnPosition,
