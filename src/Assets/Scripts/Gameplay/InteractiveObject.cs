@@ -85,7 +85,7 @@ public class InteractiveObject : MonoBehaviour
                         float duration = 5f;
                         if (!string.IsNullOrEmpty(param.factor))
                         {
-                            float.TryParse(param.factor, out duration);
+                            if (float.TryParse(param.factor, out float parsedDuration)) duration = parsedDuration;
                         }
                         weapon.fromTarget.AddBuff(BuffType.Invincible, duration, "hudundaoju");
                         AssetLoader.ReleaseInstance(gameObject);
@@ -94,7 +94,7 @@ public class InteractiveObject : MonoBehaviour
                         float factor = 0.7f;
                         if (!string.IsNullOrEmpty(param.factor))
                         {
-                            float.TryParse(param.factor, out factor);
+                            if (float.TryParse(param.factor, out float parsedFactor)) factor = parsedFactor;
                         }
                         HeroController.Instance.GetEnemyHero(weapon.fromTarget.GetHeroType()).AddBuff(BuffType.DirectHurt, 2, "zhadanbaozha", factor);
                         AssetLoader.ReleaseInstance(gameObject);
