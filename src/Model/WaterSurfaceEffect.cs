@@ -54,5 +54,6 @@ public class WaterSurfaceEffect : MonoBehaviour
     }
 
     private void OnDestroy() {
+        if (handle.IsValid()) Addressables.Release(handle);
     }
 }
