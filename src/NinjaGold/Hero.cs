@@ -622,7 +622,7 @@ public class Hero
     {
         int oldMax = GetHeroMaxHp();
         enhance = percent;
-        if (!isDead) hp += GetHeroMaxHp() - oldMax;
+        if (!isDead) hp = Mathf.Max(1, hp + GetHeroMaxHp() - oldMax);   // 上限降低不致死
         NotifyInfo();
     }
 
