@@ -661,8 +661,8 @@ namespace Archer.Tests
 
             string hp = Hp() + Hp("_ai");
             for (int i = 0; i < 10 && Hp() + Hp("_ai") == hp; i++) Game.Run("wait " + Sub.barrierTime);
-            int hurt = Sub.barrierDamage - Cfg(Hero.HeroType.AI).defendValue;
-            Assert.Equal(Sub.aiData.hp - hurt + "/" + Sub.aiData.hp, Hp("_ai"));   // this run's barrier homed on the AI
+            int hurt = Sub.barrierDamage - Cfg(Hero.HeroType.Player).defendValue;
+            Assert.Equal(Player.GetHeroMaxHp() - hurt + "/" + Player.GetHeroMaxHp(), Hp());   // this run's barrier homed on the player
         }
     }
 }

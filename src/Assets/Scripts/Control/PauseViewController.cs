@@ -57,7 +57,7 @@ public class PauseViewController : Singleton<PauseViewController>
                 seeds.Add(configs[i].enhanceType);
             }
         }
-        seeds.Sort((a, b) => (seeds.Count / 2).CompareTo(UnityEngine.Random.Range(0, seeds.Count)));
+        seeds = seeds.OrderBy(t => UnityEngine.Random.value).ToList();
 
         int typeCount = 4;
         for (; typeCount > 0; typeCount--)
@@ -68,7 +68,7 @@ public class PauseViewController : Singleton<PauseViewController>
                 //data error
                 break;
             }
-            EnhanceType etGet1 = seeds[UnityEngine.Random.Range(0, seeds.Count - 1)];
+            EnhanceType etGet1 = seeds[UnityEngine.Random.Range(0, seeds.Count)];
             seeds = new List<EnhanceType>(seeds.Where(t => t != etGet1));
             randomEnhanceType.Add(etGet1);
         }

@@ -61,7 +61,7 @@ public class SkillSelectController : Singleton<SkillSelectController>
                 seeds.Add(configs[i].enhanceType);
             }
         }
-        seeds.Sort((a, b) => (seeds.Count / 2).CompareTo(UnityEngine.Random.Range(0, seeds.Count)));
+        seeds = seeds.OrderBy(t => UnityEngine.Random.value).ToList();
 
         int typeCount = 3;
         for (; typeCount > 0; typeCount--)
@@ -72,7 +72,7 @@ public class SkillSelectController : Singleton<SkillSelectController>
                 //data error
                 break;
             }
-            EnhanceType etGet1 = seeds[UnityEngine.Random.Range(0, seeds.Count - 1)];
+            EnhanceType etGet1 = seeds[UnityEngine.Random.Range(0, seeds.Count)];
             seeds = new List<EnhanceType>(seeds.Where(t => t != etGet1));
             randomEnhanceType.Add(etGet1);
         }
