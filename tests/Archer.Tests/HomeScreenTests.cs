@@ -255,6 +255,19 @@ namespace Archer.Tests
         }
 
         [Fact]
+        public void AViewWithoutBaseView_GetUiViewPassesOverIt_CloseWithDestroyRemovesIt()
+        {
+            Home();
+            var ui = G.UI.UIManager.Instance;
+            ui.ShowUIViewByDef(PanelDef.Panel_toast_tip, G.UI.CanvasLayerOption.System);   // no prefab here: a bare node
+            Game.Run("wait 0.1");
+            Assert.True(Shown("Panel_toast_tip"));
+            Assert.Equal("MainView", ui.GetUiView<MainView>().name);
+            ui.CloseViewByDef(PanelDef.Panel_toast_tip, true);
+            Assert.Null(Game.Find("Panel_toast_tip"));
+        }
+
+        [Fact]
         public void PhoneRewardAsksThePhone_RankOnlyLogs()
         {
             Home();

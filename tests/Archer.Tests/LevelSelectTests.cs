@@ -96,8 +96,10 @@ namespace Archer.Tests
             Assert.Contains("hero_head_bg/hero_name: \"" + Hero(3) + "\"", s);
             Assert.Contains("hero_head_bg_ai/hero_name: \"" + Hero(ai) + "\"", s);
             Assert.Equal(gold, PlayerInfo.Instance.Gold);
+            Game.Run("wait 0.3");
+            Game.Run("click " + Start);   // a second tap before the loading screen: one loading, one fight, one charge
 
-            Game.Run("wait 2");
+            Game.Run("wait 1.5");
             s = Game.Run("show");
             Assert.Contains("LoadingView\n  Text_title: \"" + Group(1).groupName + "\"\n  Text_order: \"第1关\"", s.Replace("\r", ""));
             Assert.Equal(gold - sub.levelPlayCost, PlayerInfo.Instance.Gold);
@@ -116,6 +118,7 @@ namespace Archer.Tests
             Assert.NotNull(GameObject.Find(Group(1).scenePrefabName + "(Clone)"));
             Assert.NotNull(HeroController.Instance.heroPlayer.spineAnimation);
             Assert.NotNull(HeroController.Instance.heroAI.spineAnimation);
+            Assert.Equal(gold - sub.levelPlayCost, PlayerInfo.Instance.Gold);
         }
 
         [Fact]

@@ -218,7 +218,7 @@ System.Action<object[]> callBack = null, params object[] parms)
             {
                 BaseView baseView = info.goUI.GetComponent<BaseView>();
                 if (!baseView)
-                    baseView = info.goUI.AddComponent<T>();
+                    continue;
 
                 if (baseView.GetType() == typeof(T)) {
                     return baseView as T;
@@ -257,6 +257,8 @@ System.Action<object[]> callBack = null, params object[] parms)
         #region 导航功能
         public void ShowLoadingView(System.Action<object[]> callBack = null)
         {
+            if (this.ContainsShowViewIds(LoadingViewId))
+                return;
             Canvas parentroot = GetCanvasLayer(CanvasLayerOption.Loading);
             this.PreShowUIView(LoadingViewId, parentroot.transform, callBack);
         }
@@ -379,7 +381,7 @@ System.Action<object[]> callBack = null, params object[] parms)
 
             if (isDestroy)
             {
-                DestroyImmediate(baseView.gameObject);
+                DestroyImmediate(viewInfo.goUI);
                 m_cacheViews.Remove(viewInfo.viewConfig.id);
 
                 AsyncOperationHandle handle;
