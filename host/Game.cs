@@ -136,7 +136,7 @@ namespace Host
             var group = t.GetComponent<CanvasGroup>();
             blocked |= group && (!group.interactable || !group.blocksRaycasts);
             var text = t.GetComponent<Text>();
-            if (text && text.enabled && !string.IsNullOrEmpty(text.text))
+            if (text && text.enabled && text.font && !string.IsNullOrEmpty(text.text))   // a Text with no font draws nothing
                 Console.WriteLine($"  {(path == "" ? "." : path)}: \"{text.text.Replace("\n", "\\n")}\"");
             var button = t.GetComponent<Button>();
             bool clickable = (button && button.interactable && button.enabled) ||

@@ -11,7 +11,9 @@ public static class ToastTips
     {
         var go = new GameObject(PanelDef.Panel_toast_tip.ToString());
         go.transform.SetParent(UIManager.Instance.GetCanvasLayer(CanvasLayerOption.System).transform, false);
-        go.AddComponent<Text>().text = tipText;
+        var text = go.AddComponent<Text>();
+        text.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
+        text.text = tipText;
         Object.Destroy(go, seconds);
     }
 }

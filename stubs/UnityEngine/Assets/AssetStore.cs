@@ -241,7 +241,9 @@ namespace UnityEngine
         static Component AddComp(GameObject go, Type t)
         {
             if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
-            return go.GetComponent(t) ?? go.AddComponent(t);
+            var c = go.GetComponent(t) ?? go.AddComponent(t);
+            if (c is UnityEngine.UI.Text text && !text.font) text.font = Resources.GetBuiltinResource<Font>("Arial.ttf");   // the editor's default font
+            return c;
         }
 
         static void SetMember(Component comp, string member, string value, Func<string, GameObject> node)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources, TextAsset and AssetBundle: Resources.Load reads assets/ at once (null when the file is missing); bundles never load.
+// Stand-in for UnityEngine.Resources, TextAsset and AssetBundle: Resources.Load reads assets/ at once (null when the file is missing); the one built-in resource is the font; bundles never load.
 using System;
 
 namespace UnityEngine
@@ -8,6 +8,9 @@ namespace UnityEngine
         public static Object Load(string path) => AssetStore.Load(path, null, false);
         public static Object Load(string path, Type systemTypeInstance) => AssetStore.Load(path, systemTypeInstance, false);
         public static T Load<T>(string path) where T : Object => AssetStore.Load(path, typeof(T), false) as T;
+        static Font builtinFont;
+        public static T GetBuiltinResource<T>(string path) where T : Object =>
+            typeof(T) == typeof(Font) && (path == "Arial.ttf" || path == "LegacyRuntime.ttf") ? (builtinFont ??= new Font { name = "Arial" }) as T : null;
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.SetDone(); return op; }
     }
 

@@ -1,9 +1,10 @@
-// Stand-in for UnityEngine.UI graphics (Graphic, MaskableGraphic, Text, Image): plain state, nothing is drawn.
+// Stand-in for UnityEngine.UI graphics (Graphic, MaskableGraphic, Text, Image) and Font: plain state, nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
     public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+    public class Font : Object { }
 }
 
 namespace UnityEngine.UI
@@ -29,6 +30,8 @@ namespace UnityEngine.UI
         string m_Text = "";
         int m_FontSize = 14;
         FontStyle m_FontStyle;
+        Font m_Font;   // null: the Text draws nothing (as a Text added at runtime, before a font is given)
+        public Font font { get => m_Font; set => m_Font = value; }
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
         public int fontSize { get => m_FontSize; set => m_FontSize = value; }
         public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
