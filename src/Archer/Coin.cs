@@ -12,15 +12,15 @@ public class Coin : MonoBehaviour
 
     public Text txtCoin;
 
-    private float preGold;
+    private double preGold;
 
     private DG.Tweening.Tweener tweener;
 
     private Coroutine updateCoin;
 
-    private float diffNum;
+    private double diffNum;
 
-    private float speed;
+    private double speed;
     private bool isAdd = true;
 
     void OnEnable()
@@ -35,7 +35,7 @@ public class Coin : MonoBehaviour
     {
         var newGold = Singleton<G.Model.PlayerInfo>.Instance.Gold;
         preGold = Singleton<G.Model.PlayerInfo>.Instance.PreGold;
-        diffNum = Mathf.Abs(newGold - preGold); ;
+        diffNum = System.Math.Abs(newGold - preGold); ;
         isAdd = newGold > preGold;
 
         StopCoroutine();
@@ -67,6 +67,7 @@ public class Coin : MonoBehaviour
             }
             txtCoin.text = Utils.NumToAdvancedChinese((long)preGold);
         }
+        txtCoin.text = Utils.NumToAdvancedChinese(Singleton<G.Model.PlayerInfo>.Instance.Gold);
     }
 
 
