@@ -345,6 +345,7 @@ public class MainView : BaseView
         yield return request.SendWebRequest();
         if (request.isHttpError || request.isNetworkError)
         {
+            isSignInInit = false;
             Debug.Log(request.error);
         }
         else
@@ -360,6 +361,7 @@ public class MainView : BaseView
                 UIManager.Instance.ShowUIViewById((int)PanelDef.SevenDaySignInView, CanvasLayerOption.Overlay);
             }
         }
+        request.Dispose();
     }
 
     private void PlaySignInBtnAnim(bool isPlay)
