@@ -115,7 +115,7 @@ public class SevenDaySignInView : BaseView
                 Image imgCompensate = goList[i].transform.Find("imgCompensate").GetComponent<Image>();
                 Image imgGuangquan = goList[i].transform.Find("imgGuangquan").GetComponent<Image>();
                 imgGuangquan.transform.DOKill();
-                imgCompensate.transform.localEulerAngles = Vector3.zero;
+                imgGuangquan.transform.localEulerAngles = Vector3.zero;
                 if (signInState == 3)
                 {
                     imgGuangquan.transform.DOLocalRotate(new Vector3(0, 0, -180), 10).SetLoops(-1);
@@ -264,6 +264,11 @@ public class SevenDaySignInView : BaseView
             {
                 Refresh();
                 Singleton<SignInDataMgr>.Instance.SetReceieveShardData();
+            }
+            else
+            {
+                Debug.Log(strErr);
+                ToastTips.TipToast("网络信号较弱，请稍后再试", 2f);
             }
         }));
     }
