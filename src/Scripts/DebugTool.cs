@@ -268,7 +268,7 @@ public class DebugTool : MonoBehaviour {
             var hitConfig = Singleton<ConfigManager>.Instance.GetConfig <HitConfig>(configName);
             if (hitConfig)
             {
-                if (hitConfig.hitItems.Length > 0 && data < hitConfig.hitItems.Length)
+                if (hitConfig.hitItems.Length > 0 && data >= 0 && data < hitConfig.hitItems.Length)
                 {
                     var item = hitConfig.hitItems[data];
                     DebugTool.angleS = item.angle;

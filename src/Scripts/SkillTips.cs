@@ -17,7 +17,10 @@ public static class SkillTips
         }
         AssetLoader.InstantiateAsync("SkillTipView", go =>
         {
-            tipView = go.GetComponent<SkillTipView>();
+            if (tipView)
+                AssetLoader.ReleaseInstance(go);
+            else
+                tipView = go.GetComponent<SkillTipView>();
             Place(tipText, parent, referTransform, type);
         });
     }

@@ -18,7 +18,7 @@ public class SimpleScaleAnimation : MonoBehaviour
         if (isAnimation)
         {
             var t = Time.time % length;
-            this.transform.localScale = Vector3.one * animatioinCurve.Evaluate(t);
+            this.transform.localScale = orignalScale * animatioinCurve.Evaluate(t);
         }
         else
         {

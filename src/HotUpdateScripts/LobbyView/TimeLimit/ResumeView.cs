@@ -14,6 +14,7 @@ public class ResumeView : BaseView
     Button btnClose;
     Button btnResume;
     Text textTime;
+    Color colorTime;
     bool stateWathcing;// 记录广告播放状态
 
     void Awake()
@@ -23,6 +24,7 @@ public class ResumeView : BaseView
         btnClose.onClick.AddListener(Close);
 
         textTime = transform.Find("Effect_offset/Text_time").GetComponent<Text>();
+        colorTime = textTime.color;
 
         btnResume = transform.Find("Button_resume").GetComponent<Button>();
         btnResume.onClick.AddListener(WatchVideo);
@@ -39,6 +41,7 @@ public class ResumeView : BaseView
     {
         stateWathcing = false;
         waitDuration = 5.01f;
+        textTime.color = colorTime;
     }
 
     void Update()

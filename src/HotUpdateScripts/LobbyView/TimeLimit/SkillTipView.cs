@@ -28,6 +28,7 @@ public class SkillTipView : MonoBehaviour
     {
         txtTip.text = tipText;
         gameObject.SetActive(true);
+        CancelInvoke("Hide");
         Invoke("Hide", 10f);
     }
 

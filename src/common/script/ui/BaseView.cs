@@ -106,9 +106,9 @@ namespace G.UI
         /// <param name="onFinish">完成</param>
         protected void LoadImage(string asstName, Image image, System.Action onFinish = null) {
             AssetLoader.LoadAddressableAsync(asstName, delegate (AsyncOperationHandle<Sprite> loadHandle) {
+                //保存handle资源引用计数
+                listHandle.Add(loadHandle);
                 if (image != null) {
-                    //保存handle资源引用计数
-                    listHandle.Add(loadHandle);
                     image.sprite = loadHandle.Result;
                     onFinish?.Invoke();
                 }

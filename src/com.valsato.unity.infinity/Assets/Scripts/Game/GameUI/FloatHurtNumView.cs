@@ -93,7 +93,7 @@ public class FloatHurtNumView : BaseView
                     {
                         float progress = Mathf.Clamp01(timer / durationFade);
                         Fade(1f - progress);
-                        if (timer >= durationStay)
+                        if (timer >= durationFade)
                         {
                             animationState = AnimationState.None;
                             timer = 0f;

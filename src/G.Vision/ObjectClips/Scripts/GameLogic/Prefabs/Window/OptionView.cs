@@ -142,6 +142,7 @@ public class OptionView : BaseView
         F.MonoSingleton<AudioManager>.Instance.SetMusic(!isOpen);
 
         RefreshImgPos(imgMusic, F.MonoSingleton<AudioManager>.Instance.IsMusicMute == false);
+        RefreshText(txtMusicON, txtMusicOff, F.MonoSingleton<AudioManager>.Instance.IsMusicMute == false);
         SetAndroidData("set_music_click", isOpen);
     }
 
@@ -152,6 +153,7 @@ public class OptionView : BaseView
         F.MonoSingleton<AudioManager>.Instance.SetSound(!isOpen);
 
         RefreshImgPos(imgSound, F.MonoSingleton<AudioManager>.Instance.IsSoundMute == false);
+        RefreshText(txtSoundON, txtSoundOff, F.MonoSingleton<AudioManager>.Instance.IsSoundMute == false);
         SetAndroidData("set_sound_click", isOpen);
     }
 
@@ -161,6 +163,7 @@ public class OptionView : BaseView
         Singleton<PlayerInfo>.Instance.SetDir(!isOpen);
 
         RefreshImgPos(imgDir, Singleton<PlayerInfo>.Instance.IsDir);
+        RefreshText(txtDirON, txtDirOff, Singleton<PlayerInfo>.Instance.IsDir);
         SetAndroidData("set_operate_click", !isOpen);
     }
 
@@ -170,6 +173,7 @@ public class OptionView : BaseView
         Singleton<PlayerInfo>.Instance.SetShock(!isOpen);
 
         RefreshImgPos(imgShock, Singleton<PlayerInfo>.Instance.IsShock);
+        RefreshText(txtShockON, txtShockOff, Singleton<PlayerInfo>.Instance.IsShock);
         SetAndroidData("set_shake_click", !isOpen);
     }
 

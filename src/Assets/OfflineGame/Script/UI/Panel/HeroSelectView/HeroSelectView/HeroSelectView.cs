@@ -270,7 +270,7 @@ public class HeroSelectView : G.UI.BaseView {
 
         int maxAtt = HeroAtributeHelper.GetAttackByLevel(cfg.attack, cfg.maxLevel);
         int maxHp = HeroAtributeHelper.GetHPByLevel(cfg.hpValue, cfg.maxLevel);
-        int maxDef = HeroAtributeHelper.GetDeffendByLevel(cfg.maxLevel);
+        int maxDef = HeroAtributeHelper.GetDeffendByLevel(cfg.maxLevel) + cfg.defendValue;
         maxDef = maxDef < 1 ? 1 : maxDef;
 
         txtLevel.text = $"等级 {level}/<color=#D1FF93>{cfg.maxLevel}</color>";
