@@ -130,7 +130,7 @@ namespace G.Model
             {
                 return;
             }
-            PlayerInfo.Instance.MinusGold(upgradeConsumption, 1);
+            PlayerInfo.Instance.MinusGold(upgradeConsumption, (int)PanelDef.HeroSelectView);
             DataSaver.Instance.CacheData(level + 1, "level", "player", "heros", "hero" + heroId);
             DataSaver.Instance.Flush();
             mDicHeroes[heroId].Level = level + 1;

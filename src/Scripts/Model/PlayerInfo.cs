@@ -186,7 +186,7 @@ namespace G.Model
             {
                 UserRewardCount -= 1;
                 DataSaver.Instance.CacheData(UserRewardCount, "userRewardCount", "player");
-                AddGold(10000, 8);
+                AddGold(10000, (int)PanelDef.UserRewardView);
                 Notification.Instance.Notify("UserRewardUpdate");
             }
         }

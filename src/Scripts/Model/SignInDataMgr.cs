@@ -266,7 +266,7 @@ namespace G.Model
             var config = GetSignInConfig(day);
             if (config.type != SignRewardType.Hero)
             {
-                PlayerInfo.Instance.AddGold(config.RewardGold, 12);
+                PlayerInfo.Instance.AddGold(config.RewardGold, (int)PanelDef.SevenDaySignInView);
                 if(config.RewadLottery > 0)
                     DataStatistics.Instance.AddExchangeCount(config.RewadLottery);
             }
@@ -280,7 +280,7 @@ namespace G.Model
 
         public SignInConfig GetSignInConfig(int day)
         {
-            var config = ConfigManager.Instance.GetConfig<SignInConfigs>("SignInConfig");
+            var config = ConfigManager.Instance.GetConfig<SignInConfigs>(ControlConfig.SignInConfig);
             var cfgDatas = config.signInConfigs;
             for (int i = 0; i < cfgDatas.Length; i++)
             {
