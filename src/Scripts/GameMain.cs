@@ -55,8 +55,8 @@ public class GameMain : MonoSingleton<GameMain>
     /// </summary>
     private void LoadGuideView()
     {
-        AssetLoader loader1 = MonoSingleton<AssetLoader>.Instance;
-        loader1.LoadAssetASyncByAddressable<GameObject>("GuideMaskView", (go, handle) =>
+        AssetLoader loader = MonoSingleton<AssetLoader>.Instance;
+        loader.LoadAssetASyncByAddressable<GameObject>("GuideMaskView", (go, handle) =>
         {
             Transform transform = UIManager.Instance.GetCanvasLayer(CanvasLayerOption.UIMask).transform;
             GameObject instanceObject = Instantiate(go, transform);
