@@ -16,12 +16,12 @@ public class SimpleFadeAnimation : MonoBehaviour
     private void Start()
     {
         var graphicList = new System.Collections.Generic.List<Graphic>();
-        var graphic1 = this.gameObject.GetComponent<Graphic>(); 
-        if(graphic1) 
-            graphicList.Add(graphic1);
-        var graphicList2 = this.gameObject.GetComponentsInChildren<Graphic>();
-        if(graphicList2!=null && graphicList2.Length>0)
-            graphicList.AddRange(graphicList2);
+        var ownGraphic = this.gameObject.GetComponent<Graphic>(); 
+        if(ownGraphic) 
+            graphicList.Add(ownGraphic);
+        var childGraphics = this.gameObject.GetComponentsInChildren<Graphic>();
+        if(childGraphics!=null && childGraphics.Length>0)
+            graphicList.AddRange(childGraphics);
         graphics = graphicList.ToArray();
         mLastTime = Time.realtimeSinceStartup;
     }
