@@ -38,11 +38,11 @@ public class Scheduler : Singleton<Scheduler>
         allAction.Add(ser);
     }
 
-    public void UnRegTimer(Action a)
+    public void UnRegTimer(Action action)
     {
         for (var i = allAction.Count - 1; i >= 0; i--)
         {
-            if (allAction[i].action == a)
+            if (allAction[i].action == action)
             {
                 allAction.RemoveAt(i);
             }
@@ -51,11 +51,11 @@ public class Scheduler : Singleton<Scheduler>
 
     public void Update()
     {
-        var curTime = allAction.Count;
-        if (curTime > 0)
+        var count = allAction.Count;
+        if (count > 0)
         {
             var actions = allAction.ToArray();
-            for (var i = curTime - 1; i >= 0; i--)
+            for (var i = count - 1; i >= 0; i--)
             {
                 var ser = actions[i];
                 if (!allAction.Contains(ser))
