@@ -36,7 +36,7 @@ namespace  F{
         public static void InstantiateAsync(string address, Action<GameObject> callBack = null)
         {
             if (string.IsNullOrEmpty(address)) return;
-            Addressables.InstantiateAsync(address).Completed += (go)=>callBack?.Invoke(go.Result);
+            Addressables.InstantiateAsync(address).Completed += (op)=>callBack?.Invoke(op.Result);
         }
 
         internal void ReleaseLoadedHandle(AsyncOperationHandle loadedHandle){
