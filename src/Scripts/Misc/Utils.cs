@@ -142,13 +142,13 @@ public static class Utils
         var md5 = Utils.GetMd5String(content);
 
 
-        var svims = content.Split('_');
+        var parts = content.Split('_');
 
         int price = 0;
 
-        if (svims.Length > 0)
+        if (parts.Length > 0)
         {
-            int.TryParse(svims[svims.Length - 1], out price);
+            int.TryParse(parts[parts.Length - 1], out price);
         }
 
         var obj = new MyJson.JsonNode_Object();
