@@ -172,12 +172,12 @@ namespace  G.Model.Config{
             return string.Empty;
         }
 
-        internal void SetSkillCDDuration(float v){
+        internal void SetSkillCDDuration(float duration){
             var configs = GetConfig<HeroConfigs>(ControlConfig.heroConfigName);
             if (!configs) return;
             if (configs.heroConfigs == null || configs.heroConfigs.Length == 0) return;
             foreach (var heroConfig in configs.heroConfigs){
-                heroConfig.skillData.skillCDInterval = v;
+                heroConfig.skillData.skillCDInterval = duration;
             }
         }
 
@@ -194,8 +194,8 @@ namespace  G.Model.Config{
                 "type", "sheshou"
             };
             HttpRequestUtil.Instance.Requset(ControlConfig.configUrl,
-                (bool b, byte[] jsonData) => {
-                    if (b){
+                (bool ok, byte[] jsonData) => {
+                    if (ok){
                         try{
                             string jsonString = Encoding.UTF8.GetString(jsonData);
                             var js = MyJson.MyJson.Parse(jsonString) as MyJson.JsonNode_Object;
@@ -221,8 +221,8 @@ namespace  G.Model.Config{
                                     }
                                 }
                                 else{
-                                    HttpRequestUtil.Instance.Requset(configLoadUrl, (bool bb, byte[] data) =>{
-                                        if (bb){
+                                    HttpRequestUtil.Instance.Requset(configLoadUrl, (bool downloaded, byte[] data) =>{
+                                        if (downloaded){
                                             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, Path.GetFileName(configLoadUrl)), data);
                                             PlayerPrefs.SetString(timeStampKey, conFigTimeStamp);
                                             OnConfigDataLoad(data);
