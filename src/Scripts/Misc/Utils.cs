@@ -82,11 +82,7 @@ public static class Utils
     public static void SetAlpha(this Graphic target, float alpha)
     {
         var c = target.color;
-        var r = c.r;
-        var g = c.g;
-        var b = c.b;
-        var a = alpha;
-        target.color = new Color(r, g, b, a);
+        target.color = new Color(c.r, c.g, c.b, alpha);
     }
 
 
@@ -160,7 +156,7 @@ public static class Utils
         byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(body);
         using (var unityWeb = new UnityWebRequest(url, "POST"))
         {
-            unityWeb.uploadHandler = (UploadHandler) new UploadHandlerRaw(bodyRaw);
+            unityWeb.uploadHandler = new UploadHandlerRaw(bodyRaw);
             unityWeb.downloadHandler = new DownloadHandlerBuffer();
             yield return unityWeb.SendWebRequest();
             if (unityWeb.isDone)
