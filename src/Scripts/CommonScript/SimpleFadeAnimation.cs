@@ -66,8 +66,7 @@ public class SimpleFadeAnimation : MonoBehaviour
             var g = graphics[i];
             if (g)
             {
-                var c = new Color(g.color.r, g.color.g, g.color.b, ratio);
-                g.color = c;
+                g.color = new Color(g.color.r, g.color.g, g.color.b, ratio);
             }
         }
     }

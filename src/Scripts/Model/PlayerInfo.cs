@@ -117,8 +117,7 @@ namespace G.Model
 
         public int GetGroupMaxUnlockCount(int group)
         {
-            var cnt = DataSaver.Instance.FetchIntData($"group_level_{group}", "unlock_data");
-            return cnt;
+            return DataSaver.Instance.FetchIntData($"group_level_{group}", "unlock_data");
         }
 
         public bool IsSubLevelUnlock(int group, int sub)
@@ -154,8 +153,7 @@ namespace G.Model
 
         public void AddGold(int gold, int viewId = -1)
         {
-            var _gold = Gold + gold;
-            SetGold(_gold);
+            SetGold(Gold + gold);
             if (DataStatistics.Instance != null)
             {
                 DataStatistics.Instance.SendToAndroidJsonData_U2A("archer_client",
@@ -165,8 +163,7 @@ namespace G.Model
 
         public void MinusGold(int gold, int viewId)
         {
-            var _gold = Gold - gold;
-            SetGold(_gold);
+            SetGold(Gold - gold);
             if (DataStatistics.Instance != null)
             {
                 DataStatistics.Instance.SendToAndroidJsonData_U2A("archer_client",
