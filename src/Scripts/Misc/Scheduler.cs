@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Scheduler : Singleton<Scheduler>
 {
-    private class Ser
+    private class ScheduledAction
     {
         public Action action;
         public float interval;
@@ -16,17 +16,17 @@ public class Scheduler : Singleton<Scheduler>
         public int frameCounter;
     }
 
-    private List<Ser> allAction = new List<Ser>();
+    private List<ScheduledAction> allAction = new List<ScheduledAction>();
 
     public void AddTimer(Action action, float delay, bool loop = false, int repeat = 0)
     {
-        var ser = new Ser { action = action, loop = loop, repeat = repeat, timer = delay, interval = delay };
+        var ser = new ScheduledAction { action = action, loop = loop, repeat = repeat, timer = delay, interval = delay };
         allAction.Add(ser);
     }
 
     public void AddFramer(Action action, int frame, bool loop = false, int repeat = 0)
     {
-        var ser = new Ser
+        var ser = new ScheduledAction
         {
             action = action,
             loop = loop,
