@@ -103,12 +103,12 @@ public class GuideMgr : MonoBehaviour, IPointerClickHandler
         tsfToast.gameObject.SetActive(false);
         imgToast.gameObject.SetActive(false);
 
-        RectTransform goItInstan = GameObject.Instantiate(rectTransform, imgMaskBox.transform, true);
-        goItInstan.sizeDelta = rectTransform.sizeDelta;
-        goItInstan.localScale = Vector3.one;
-        goItInstan.localPosition = Vector3.zero;
+        RectTransform targetCopy = GameObject.Instantiate(rectTransform, imgMaskBox.transform, true);
+        targetCopy.sizeDelta = rectTransform.sizeDelta;
+        targetCopy.localScale = Vector3.one;
+        targetCopy.localPosition = Vector3.zero;
 
-        PointerClickListener.Get(goItInstan.gameObject).onClick = @delegate;
+        PointerClickListener.Get(targetCopy.gameObject).onClick = @delegate;
     }
 
     public void EndTipsGuid()
