@@ -140,8 +140,8 @@ namespace G.Model
             {
                 return true;
             }
-            var t = toDay - lastSignInTime;
-            if (GetIsCompensateSignIn()) return t.Days >= 2;
+            var sinceLastSignIn = toDay - lastSignInTime;
+            if (GetIsCompensateSignIn()) return sinceLastSignIn.Days >= 2;
             var cnt = 0;
             var interval = toDay - beginTime;
             for (int i = 1; i < interval.Days; i++)
@@ -153,9 +153,9 @@ namespace G.Model
             }
             if (cnt > 0)
             {
-                return t.Days >= 2;
+                return sinceLastSignIn.Days >= 2;
             }
-            return t.Days >= 3;
+            return sinceLastSignIn.Days >= 3;
         }
         private bool GetIsCompensateSignIn()
         {
