@@ -18,7 +18,7 @@ public class BuffImplVertigo : BuffBase
         base.Enter();
         owner.spineAnimation.state.GetCurrent(0).TimeScale = 0;
 
-        spineHeadBone = ((SkeletonRenderer)owner.spineAnimation).skeleton.FindBone("head");
+        spineHeadBone = owner.spineAnimation.skeleton.FindBone("head");
         Singleton<EffectController>.Instance.CreateEffect(addtionalBuffName, spineHeadBone.GetWorldPosition(owner.spineAnimation.transform), -1, (go) =>
         {
             buffEffectObj = go;

@@ -545,7 +545,7 @@ public class LevelController : Singleton<LevelController>
 
         Action<GameObject> onPrefabReady = (prefab) =>
         {
-            sceneBgObj = (GameObject) UnityEngine.Object.Instantiate(prefab);
+            sceneBgObj = UnityEngine.Object.Instantiate(prefab);
             sceneBgObj.gameObject.transform.position = Vector3.zero + Vector3.forward * 100;
             SetLayerRecursively(sceneBgObj.transform, LayerMask.NameToLayer("hero_fighting"));
             onLoad.Invoke(sceneBgObj);

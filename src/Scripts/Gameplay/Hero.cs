@@ -116,7 +116,7 @@ public class Hero
 
     void OnHeroPrefabLoad(GameObject prefab)
     {
-        heroObj = (GameObject)UnityEngine.Object.Instantiate(prefab, bornPos, Quaternion.identity);
+        heroObj = UnityEngine.Object.Instantiate(prefab, bornPos, Quaternion.identity);
         heroObj.name = "Hero" + cfg.id + "_" + heroType;     // 结尾必须是 Player / AI：Weapon、Barrier 靠名字认目标
         heroObj.transform.localScale = new Vector3(facing * cfg.scale, cfg.scale, cfg.scale);
         heroMono = heroObj.GetComponent<HeroMono>();
@@ -398,7 +398,7 @@ public class Hero
 
     void ShootWeapon(GameObject prefab, Vector3 pos, float angle, float force, WeaponDescriber desc)
     {
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
+        GameObject go = UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
         Weapon weapon = go.GetComponent<Weapon>();
         weapon.attackTargetType = GetEnemyType();
         weapon.fromTarget = this;

@@ -21,7 +21,7 @@ public class SplashImage: MonoBehaviour
     private void Start()
     {
         ProcessBgImg();
-        Destroy(((Component)this).gameObject, 1f);
+        Destroy(gameObject, 1f);
     }
 
     void ProcessBgImg()

@@ -18,7 +18,7 @@ public class SkillImplVertigo : SkillBase
         base.OnEnterSkill();
 
         //拿到射击点的骨骼信息
-        sbFireBonePoint = ((SkeletonRenderer)owner.spineAnimation).skeleton.FindBone("weapon_point");
+        sbFireBonePoint = owner.spineAnimation.skeleton.FindBone("weapon_point");
 
         // 定义眩晕武器的行为
         var weaponDesc = new WeaponDescriber(skillData.skillWeaponName, 1, 0, WeaponAdddtionalEffect.SingleShoot);

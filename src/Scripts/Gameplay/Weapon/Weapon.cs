@@ -29,7 +29,7 @@ public class Weapon : MonoBehaviour
     void Start()
     {
         rig = base.gameObject.GetComponent<Rigidbody>();
-        Destroy(((Component)this).gameObject, 3f);
+        Destroy(gameObject, 3f);
         base.transform.eulerAngles = new Vector3(0, 90, 0);
     }
 
