@@ -30,7 +30,7 @@ public class InteractiveObject : MonoBehaviour
         float max = Mathf.Max(param.startScale, param.endScale);
         transform.localScale = UnityEngine.Vector3.one * UnityEngine.Random.Range(min, max);
         ColliderTriggerAction col = transform.Find("collider").gameObject.GetComponent<ColliderTriggerAction>();
-        if (col == false)
+        if (!col)
         {
             col = transform.Find("collider").gameObject.AddComponent<ColliderTriggerAction>();
         }
@@ -60,15 +60,15 @@ public class InteractiveObject : MonoBehaviour
     {
         Weapon weapon = other.gameObject.GetComponent<Weapon>();
         {
-            if (weapon == false)
+            if (!weapon)
             {
                 weapon = other.gameObject.GetComponent<Weapon>();
             }
-            if (weapon == false)
+            if (!weapon)
             {
                 weapon = other.gameObject.GetComponentInChildren<Weapon>();
             }
-            if (weapon == false)
+            if (!weapon)
             {
                 weapon = other.gameObject.GetComponentInParent<Weapon>();
             }
