@@ -56,8 +56,7 @@ public class Weapon : MonoBehaviour
             otherSphereCollider && otherSphereCollider.GetComponent<HeroMono>().hero.GetHeroType() == attackTargetType)
         {
             AudioManager.Instance.playSound("wuqipengzhuang");
-            AssetLoader.InstantiateAsync("effect_wuqipengzhuang", (GameObject go) => {
-                GameObject effectObj = go;
+            AssetLoader.InstantiateAsync("effect_wuqipengzhuang", (GameObject effectObj) => {
                 ContactPoint cp = collision.GetContact(0);
                 effectObj.transform.position = cp.point;
 
