@@ -33,18 +33,18 @@ public class BuffBase : IBuff
         BuffTimer = duration;
     }
 
-    public BuffBase(Hero o)
+    public BuffBase(Hero owner)
     {
-        owner = o;
+        this.owner = owner;
         Enter();
     }
 
-    public BuffBase(Hero o, float duration, string addtionalBuffName, float buffFactor = 0)
+    public BuffBase(Hero owner, float duration, string addtionalBuffName, float buffFactor = 0)
     {
         this.addtionalBuffName = addtionalBuffName;
         this.buffFactor = buffFactor;
         this.BuffTimer = duration;
-        owner = o;
+        this.owner = owner;
 
         Enter();
     }

@@ -11,7 +11,7 @@ public class BuffImplInvincible : BuffBase
     private SphereCollider sphereCollider;
     private Rigidbody rig;
 
-    public BuffImplInvincible(Hero o, float t, string effectName) : base(o, t, effectName)
+    public BuffImplInvincible(Hero owner, float duration, string effectName) : base(owner, duration, effectName)
     {
     }
 

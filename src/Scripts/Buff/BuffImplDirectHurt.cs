@@ -7,7 +7,7 @@ public class BuffImplDirectHurt : BuffBase
     private GameObject buffEffectObj;
     private Bone spineHeadBone;
 
-    public BuffImplDirectHurt(Hero o, float t, string effectName, float f) : base(o, t, effectName, f)
+    public BuffImplDirectHurt(Hero owner, float duration, string effectName, float buffFactor) : base(owner, duration, effectName, buffFactor)
     {
     }
 

@@ -8,7 +8,7 @@ public class BuffImplEffect : BuffBase
     private string text;
     private GameObject buffEffectObj;
     private Bone spineHeadBone;
-    public BuffImplEffect(Hero o, float t, string effectName) : base(o, t, effectName)
+    public BuffImplEffect(Hero owner, float duration, string effectName) : base(owner, duration, effectName)
     {
     }
 

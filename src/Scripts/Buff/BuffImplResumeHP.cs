@@ -10,7 +10,7 @@ public class BuffImplResumeHP : BuffBase
     //间隔
     private float intervall = 1f;
 
-    public BuffImplResumeHP(Hero o, float t, string effectName, float f) : base(o, t, effectName, f)
+    public BuffImplResumeHP(Hero owner, float duration, string effectName, float buffFactor) : base(owner, duration, effectName, buffFactor)
     {
     }
 

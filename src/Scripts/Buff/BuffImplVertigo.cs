@@ -4,7 +4,7 @@ public class BuffImplVertigo : BuffBase
 {
     GameObject buffEffectObj;
     Spine.Bone spineHeadBone;
-    public BuffImplVertigo(Hero o, float t, string effectName) : base(o, t, effectName, 0)
+    public BuffImplVertigo(Hero owner, float duration, string effectName) : base(owner, duration, effectName, 0)
     {
     }
 
