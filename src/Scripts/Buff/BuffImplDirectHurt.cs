@@ -5,7 +5,7 @@ using Spine;
 public class BuffImplDirectHurt : BuffBase
 {
     private GameObject buffEffectObj;
-    private Bone spineHeadBone;
+    private Bone spineBodyTopBone;
 
     public BuffImplDirectHurt(Hero owner, float duration, string effectName, float buffFactor) : base(owner, duration, effectName, buffFactor)
     {
@@ -14,14 +14,14 @@ public class BuffImplDirectHurt : BuffBase
     public override void Enter()
     {
         base.Enter();
-        spineHeadBone = owner.spineAnimation.skeleton.FindBone("body_top");
+        spineBodyTopBone = owner.spineAnimation.skeleton.FindBone("body_top");
         Singleton<Scheduler>.Instance.AddTimer(CreateBuffEffect, 0.1f);
         Singleton<Scheduler>.Instance.AddTimer(EffectHurt, 0.4f);
     }
 
     void CreateBuffEffect()
     {
-        Singleton<EffectController>.Instance.CreateEffect(addtionalBuffName, spineHeadBone.GetWorldPosition(owner.spineAnimation.transform), BuffTimer, (e) =>
+        Singleton<EffectController>.Instance.CreateEffect(addtionalBuffName, spineBodyTopBone.GetWorldPosition(owner.spineAnimation.transform), BuffTimer, (e) =>
         {
             buffEffectObj = e;
         });
@@ -41,9 +41,9 @@ public class BuffImplDirectHurt : BuffBase
     {
         base.Update();
 
-        if (buffEffectObj && spineHeadBone != null)
+        if (buffEffectObj && spineBodyTopBone != null)
         {
-            buffEffectObj.transform.position = spineHeadBone.GetWorldPosition(owner.spineAnimation.transform);
+            buffEffectObj.transform.position = spineBodyTopBone.GetWorldPosition(owner.spineAnimation.transform);
         }
     }
 

@@ -7,7 +7,7 @@ public class BuffImplEffect : BuffBase
 {
     private string text;
     private GameObject buffEffectObj;
-    private Bone spineHeadBone;
+    private Bone spineBodyTopBone;
     public BuffImplEffect(Hero owner, float duration, string effectName) : base(owner, duration, effectName)
     {
     }
@@ -15,8 +15,8 @@ public class BuffImplEffect : BuffBase
     public override void Enter()
     {
         base.Enter();
-        spineHeadBone = owner.spineAnimation.skeleton.FindBone("body_top");
-        Singleton<EffectController>.Instance.CreateEffect(addtionalBuffName, spineHeadBone.GetWorldPosition(owner.spineAnimation.transform), BuffTimer, (e) =>
+        spineBodyTopBone = owner.spineAnimation.skeleton.FindBone("body_top");
+        Singleton<EffectController>.Instance.CreateEffect(addtionalBuffName, spineBodyTopBone.GetWorldPosition(owner.spineAnimation.transform), BuffTimer, (e) =>
         {
             buffEffectObj = e;
             buffEffectObj.gameObject.SetActive(true);
@@ -34,9 +34,9 @@ public class BuffImplEffect : BuffBase
     {
         base.Update();
 
-        if (buffEffectObj && spineHeadBone != null)
+        if (buffEffectObj && spineBodyTopBone != null)
         {
-            buffEffectObj.transform.position = spineHeadBone.GetWorldPosition(owner.spineAnimation.transform);
+            buffEffectObj.transform.position = spineBodyTopBone.GetWorldPosition(owner.spineAnimation.transform);
         }
     }
 
