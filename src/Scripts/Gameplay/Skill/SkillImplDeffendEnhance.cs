@@ -7,7 +7,7 @@ using UnityEngine;
 public class SkillImplDeffendEnhance : SkillBase
 {
     private UnityEngine.GameObject effectTarget;
-    private Bone sbFireBonePoint;
+    private Bone sbBonePoint;
 
     private Vector3 originalScale;
     private float scaleChange = 1.5f;
@@ -22,7 +22,7 @@ public class SkillImplDeffendEnhance : SkillBase
         base.OnEnterSkill();
         owner.SetDeffendSkillEnhance(skillData.deffendEnhance); 
         owner.spineAnimation.transform.localScale = originalScale * scaleChange;
-        sbFireBonePoint = owner.spineAnimation.skeleton.FindBone("body_bottom");
+        sbBonePoint = owner.spineAnimation.skeleton.FindBone("body_bottom");
         Singleton<EffectController>.Instance.CreateEffect(skillData.skillBuffName, owner.spineAnimation.transform.position, skillData.skillDuaration, g => 
         {
             this.effectTarget = g;
@@ -41,7 +41,7 @@ public class SkillImplDeffendEnhance : SkillBase
         base.OnSkill(time, length);
         if (effectTarget && owner != null && owner.spineAnimation)
         {
-            effectTarget.transform.position = sbFireBonePoint.GetWorldPosition(owner.spineAnimation.transform);
+            effectTarget.transform.position = sbBonePoint.GetWorldPosition(owner.spineAnimation.transform);
         }
     }
 }
