@@ -22,7 +22,7 @@ public class PauseViewController : Singleton<PauseViewController>
 
     public void ShowPauseView()
     {
-        UIManager.Instance.ShowUIViewById((int)PanelDef.PauseView, CanvasLayerOption.Overlay, oo =>
+        UIManager.Instance.ShowUIViewById((int)PanelDef.PauseView, CanvasLayerOption.Overlay, args =>
           {
               OnViewOpen();
           });
@@ -68,9 +68,9 @@ public class PauseViewController : Singleton<PauseViewController>
                 //data error
                 break;
             }
-            EnhanceType etGet1 = seeds[UnityEngine.Random.Range(0, seeds.Count)];
-            seeds = new List<EnhanceType>(seeds.Where(t => t != etGet1));
-            randomEnhanceType.Add(etGet1);
+            EnhanceType pickedType = seeds[UnityEngine.Random.Range(0, seeds.Count)];
+            seeds = new List<EnhanceType>(seeds.Where(t => t != pickedType));
+            randomEnhanceType.Add(pickedType);
         }
         List<SkillSelectConfig> results = new List<SkillSelectConfig>();
 

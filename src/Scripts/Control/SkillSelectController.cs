@@ -13,7 +13,7 @@ public class SkillSelectController : Singleton<SkillSelectController>
     {
         F.MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client",
             new string[] { "event", "skill_select_view" });
-        UIManager.Instance.ShowUIViewById((int)PanelDef.SkillSelectView, CanvasLayerOption.Overlay, oo =>
+        UIManager.Instance.ShowUIViewById((int)PanelDef.SkillSelectView, CanvasLayerOption.Overlay, args =>
         {
             OnViewOpen();
         });
@@ -72,9 +72,9 @@ public class SkillSelectController : Singleton<SkillSelectController>
                 //data error
                 break;
             }
-            EnhanceType etGet1 = seeds[UnityEngine.Random.Range(0, seeds.Count)];
-            seeds = new List<EnhanceType>(seeds.Where(t => t != etGet1));
-            randomEnhanceType.Add(etGet1);
+            EnhanceType pickedType = seeds[UnityEngine.Random.Range(0, seeds.Count)];
+            seeds = new List<EnhanceType>(seeds.Where(t => t != pickedType));
+            randomEnhanceType.Add(pickedType);
         }
         List<SkillSelectConfig> results = new List<SkillSelectConfig>();
 
