@@ -107,10 +107,10 @@ public class SkillImplMultiLaser : SkillBase
 
     private Vector3 GetEffectCenterPosition(Hero enemyTarget,out float length,out Vector3 start,out Vector3 end)
     {
-        Bone bone = owner.spineAnimation.skeleton.FindBone("head");
-        Bone bone2 = enemyTarget.spineAnimation.skeleton.FindBone("head");
-        start = bone.GetWorldPosition(owner.spineAnimation.transform);
-        end = bone2.GetWorldPosition(enemyTarget.spineAnimation.transform);
+        Bone ownerHead = owner.spineAnimation.skeleton.FindBone("head");
+        Bone enemyHead = enemyTarget.spineAnimation.skeleton.FindBone("head");
+        start = ownerHead.GetWorldPosition(owner.spineAnimation.transform);
+        end = enemyHead.GetWorldPosition(enemyTarget.spineAnimation.transform);
         Vector3 center = Vector3.Lerp(start + Vector3.up * 1.7f, end, 0.5f);
         length = (start - end).magnitude;
         return center;
