@@ -295,10 +295,10 @@ public class LevelController : Singleton<LevelController>
     #endregion
 
     #region 英雄相关
-    internal void SetHeroPauseState(bool v)
+    internal void SetHeroPauseState(bool pause)
     {
-        heroController.SetHeroPauseState(v);
-        gameState = v ? GameState.Pause:GameState.Gaming;
+        heroController.SetHeroPauseState(pause);
+        gameState = pause ? GameState.Pause:GameState.Gaming;
     }
     Transform FindSceneNode(GameObject sceneRoot,string offsetName)
     {
@@ -507,9 +507,9 @@ public class LevelController : Singleton<LevelController>
         preShootFoceChange = onfoceChange;
     }
 
-    public void OnForceChange(float f)
+    public void OnForceChange(float force)
     {
-        preShootFoceChange?.Invoke(f);
+        preShootFoceChange?.Invoke(force);
     }
 
     void InitGameFightingData(HeroConfig heroConfigPlayer, SubLevelConfig curLevelConfig)
@@ -924,11 +924,11 @@ public class LevelController : Singleton<LevelController>
     {
         if (sceneBgObj)
         {
-            Transform point1 = sceneBgObj.transform.Find(("left_point"));
-            Transform point2 = sceneBgObj.transform.Find(("right_point"));
-            if (point2 && point1)
+            Transform leftPoint = sceneBgObj.transform.Find("left_point");
+            Transform rightPoint = sceneBgObj.transform.Find("right_point");
+            if (rightPoint && leftPoint)
             {
-                return point1.position.y - point2.position.y;
+                return leftPoint.position.y - rightPoint.position.y;
             }
         }
         return 0;
