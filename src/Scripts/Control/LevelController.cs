@@ -400,16 +400,16 @@ public class LevelController : Singleton<LevelController>
     {
         float speed = curSubLevelConfig.barrierSpeed;
         int damage = curSubLevelConfig.barrierDamage;
-        int hitAiPercent = (int) (curSubLevelConfig.hitWithPlayer * 100);
-        int hitPlayerPercent = (int) (curSubLevelConfig.hitWithAI * 100);
+        int hitPlayerPercent = (int) (curSubLevelConfig.hitWithPlayer * 100);
+        int hitAiPercent = (int) (curSubLevelConfig.hitWithAI * 100);
         bool isOnePlayer = false;
         bool isOneAi = false;
 
         int[] weightArray = new int[]
         {
-            hitAiPercent,
             hitPlayerPercent,
-            100 - hitPlayerPercent - hitAiPercent
+            hitAiPercent,
+            100 - hitAiPercent - hitPlayerPercent
         };
 
         int ranIndex = UnityEngine.Random.Range(0, 101);
