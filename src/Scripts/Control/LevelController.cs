@@ -377,9 +377,9 @@ public class LevelController : Singleton<LevelController>
 
         if (barrierLoadHande.IsValid())
         {
-            GameObject barner =
+            GameObject barrierObj =
                 UnityEngine.Object.Instantiate(barrierLoadHande.Result as GameObject, spawnPosition, Quaternion.identity);
-            SetBarrierData(barner);
+            SetBarrierData(barrierObj);
         }
         else
         {
@@ -388,10 +388,10 @@ public class LevelController : Singleton<LevelController>
             {
                 AssetLoader.Instance.ReleaseLoadedHandle(barrierLoadHande);    //计时再到时上一次加载还没完成：放掉先存的那个
                 barrierLoadHande = loadHandle;
-                GameObject barner =
+                GameObject barrierObj =
                     UnityEngine.Object.Instantiate(barrierLoadHande.Result as GameObject, spawnPosition,
                         Quaternion.identity);
-                SetBarrierData(barner);
+                SetBarrierData(barrierObj);
             });
         }
     }
@@ -749,10 +749,10 @@ public class LevelController : Singleton<LevelController>
         SetHeroPauseState(true);
         UIManager.Instance.ShowUIViewById((int)PanelDef.ResumeView, CanvasLayerOption.Overlay, (o)=>
         {
-            var results = UIManager.Instance.GetUiView<ResumeView>();
-            if (results != null)
+            var resumeView = UIManager.Instance.GetUiView<ResumeView>();
+            if (resumeView != null)
             {
-                results.SetOnEndAction((isResume) =>
+                resumeView.SetOnEndAction((isResume) =>
                 {   
                     if (isResume)
                     {
