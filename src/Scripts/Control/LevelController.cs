@@ -431,7 +431,6 @@ public class LevelController : Singleton<LevelController>
             }
         }
         Barrier barrier = barrierObj.GetComponent<Barrier>();
-        Rigidbody rgbd = barrierObj.GetComponent<Rigidbody>();
         barrier.SetDamageData(damage, speed, spawnPosition, pointRight, pointLeft, isOnePlayer, isOneAi);
         barrier.SetTargetName(playerObjName, AiObjName);
     }
