@@ -184,10 +184,10 @@ public class Hero
     /// <summary>战斗场景里跟随骨骼的特效，格式为 骨骼名|特效名</summary>
     void BindFightEffect()
     {
-        string[] sr = string.IsNullOrEmpty(cfg.bindEffectNameFight) ? new string[0] : cfg.bindEffectNameFight.Split('|');
-        if (sr.Length != 2) return;
-        bindBoneName = sr[0];
-        AssetLoader.InstantiateAsync(sr[1], go =>
+        string[] parts = string.IsNullOrEmpty(cfg.bindEffectNameFight) ? new string[0] : cfg.bindEffectNameFight.Split('|');
+        if (parts.Length != 2) return;
+        bindBoneName = parts[0];
+        AssetLoader.InstantiateAsync(parts[1], go =>
         {
             if (isReleased) AssetLoader.ReleaseInstance(go);
             else bindEffectObj = go;
@@ -673,8 +673,8 @@ public class Hero
     public void SetHeroRenderQueue(int queue)
     {
         renderQueue = queue;
-        Renderer r = spineAnimation ? spineAnimation.GetComponent<Renderer>() : null;
-        if (r) r.sortingOrder = queue;
+        Renderer renderer = spineAnimation ? spineAnimation.GetComponent<Renderer>() : null;
+        if (renderer) renderer.sortingOrder = queue;
     }
 
     public void SetRefreshScoreEvent(Action<int, HeroType> action)
