@@ -20,9 +20,9 @@ public class HeroController : Singleton<HeroController>
         return heroPlayer == null || heroPlayer.isDead;
     }
 
-    public void SetHeroPauseState(Hero.HeroType ht, bool state)
+    public void SetHeroPauseState(Hero.HeroType heroType, bool state)
     {
-        if (ht == Hero.HeroType.AI)
+        if (heroType == Hero.HeroType.AI)
             heroAI.SetHeroPauseState(state);
         else
             heroPlayer.SetHeroPauseState(state);
@@ -35,9 +35,9 @@ public class HeroController : Singleton<HeroController>
         heroPlayer.SetHeroPauseState(state);
     }
 
-    public Hero GetEnemyHero(Hero.HeroType ht)
+    public Hero GetEnemyHero(Hero.HeroType heroType)
     {
-        if (ht == Hero.HeroType.AI)
+        if (heroType == Hero.HeroType.AI)
         {
             return heroPlayer;
         }
