@@ -140,7 +140,7 @@ public class CheckoutView : MonoBehaviour
         {
             popups.Enqueue(() =>
             {
-                UIManager.Instance.ShowUIViewByDef(PanelDef.TreasureHuntView, CanvasLayerOption.Overlay, null, TreasureHuntView.TreasureHuntView0rigin.Main);
+                UIManager.Instance.ShowUIViewByDef(PanelDef.TreasureHuntView, CanvasLayerOption.Overlay, null, TreasureHuntView.TreasureHuntViewOrigin.Main);
                 TreasureHuntDataMgr.Instance.ShowFightHeroView();
             });
         }

@@ -158,7 +158,7 @@ public class HeroSelectView : G.UI.BaseView {
             if (GuideMgr.Instance.IsUpGradeGuid) {
                 GuideMgr.Instance.EndTipsGuid();
             }
-            G.UI.UIManager.Instance.ShowUIViewByDef(PanelDef.TreasureHuntView, G.UI.CanvasLayerOption.Overlay, null, TreasureHuntView.TreasureHuntView0rigin.HeroSelect);
+            G.UI.UIManager.Instance.ShowUIViewByDef(PanelDef.TreasureHuntView, G.UI.CanvasLayerOption.Overlay, null, TreasureHuntView.TreasureHuntViewOrigin.HeroSelect);
             Singleton<TreasureHuntDataMgr>.Instance.ShowSelectHeroView();
         }
     }
@@ -341,7 +341,7 @@ public class HeroSelectView : G.UI.BaseView {
         } else if (cfg.id == 5) {
             F.MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client", "event", "heroselect_sudaji_treasureHunt_click");
         }
-        G.UI.UIManager.Instance.ShowUIViewByDef(PanelDef.TreasureHuntView, G.UI.CanvasLayerOption.Overlay, null, TreasureHuntView.TreasureHuntView0rigin.HeroSelect);
+        G.UI.UIManager.Instance.ShowUIViewByDef(PanelDef.TreasureHuntView, G.UI.CanvasLayerOption.Overlay, null, TreasureHuntView.TreasureHuntViewOrigin.HeroSelect);
     }
 
     // onClick

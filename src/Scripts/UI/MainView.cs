@@ -408,7 +408,7 @@ public class MainView : BaseView
         //上报
         F.MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client", "event", "show_treasureHunt_click");
         UIManager.Instance.ShowUIViewByDef(PanelDef.TreasureHuntView, CanvasLayerOption.Overlay, null,
-            TreasureHuntView.TreasureHuntView0rigin.Main);
+            TreasureHuntView.TreasureHuntViewOrigin.Main);
         
         TreasureHuntDataMgr.Instance.IsPlay = false;
         playTreasureHuntAnim();

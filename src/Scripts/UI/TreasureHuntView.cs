@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 public class TreasureHuntView : BaseView
 {
-    public enum TreasureHuntView0rigin
+    public enum TreasureHuntViewOrigin
     {
         Main,
         HeroSelect
@@ -19,7 +19,7 @@ public class TreasureHuntView : BaseView
     private Text txtHuntCount;
     private Transform prizes;
 
-    private TreasureHuntView0rigin origin;
+    private TreasureHuntViewOrigin origin;
 
     private void Awake()
     {
@@ -38,7 +38,7 @@ public class TreasureHuntView : BaseView
     protected override void onShow(params object[] args)
     {
         base.onShow(args);
-        origin = (TreasureHuntView0rigin)args[0];
+        origin = (TreasureHuntViewOrigin)args[0];
         RefreshPrizes();
         Refresh();
     }
@@ -51,7 +51,7 @@ public class TreasureHuntView : BaseView
     // 从英雄界面打开时，由英雄界面弹出获得英雄
     private void AcceptEvent(string messageName, object[] content)
     {
-        if (origin == TreasureHuntView0rigin.Main)
+        if (origin == TreasureHuntViewOrigin.Main)
         {
             UIManager.Instance.ShowUIViewByDef(PanelDef.GetNewHeroView, CanvasLayerOption.Overlay, null, content);
         }
