@@ -224,7 +224,7 @@ public class FightingView : BaseView
             ShowOverTryHeroToast();
             Singleton<LevelController>.Instance.UnLoadCurLevel(true);
             transBackEusure.gameObject.SetActive(false);
-            UIManager.Instance.CloseViewById(4, true);
+            UIManager.Instance.CloseViewById((int)PanelDef.FightingView, true);
             DataStatistics.Instance.SendToAndroidJsonData_U2A("archer_client", new[] { "event", "fighting_close_ok" });
         });
     }

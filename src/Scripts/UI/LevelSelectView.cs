@@ -152,7 +152,7 @@ public class LevelSelectView : BaseView
     void GoToHeroUpgradeView(string key, int heroId)
     {
         MonoSingleton<DataStatistics>.Instance.SendToAndroidJsonData_U2A("archer_client", "event", key);
-        UIManager.Instance.ShowUIViewById(1, CanvasLayerOption.Game,
+        UIManager.Instance.ShowUIViewById((int)PanelDef.HeroSelectView, CanvasLayerOption.Game,
             (object[] o) => { }, heroId);
     }
 
@@ -906,7 +906,7 @@ public class LevelSelectView : BaseView
         Action loadGameFightingUIAndHero = new Action(() =>
         {
             Singleton<PlayerInfo>.Instance.MinusGold(levelConfig.levelPlayCost, viewId);
-            UIManager.Instance.ShowUIViewById(4, CanvasLayerOption.Game,
+            UIManager.Instance.ShowUIViewById((int)PanelDef.FightingView, CanvasLayerOption.Game,
                 (object[] o) =>
                 {
                     Singleton<LevelController>.Instance.LoadLevel(lgc, subIndex, fightHeroID, fightHeroLevel, idAI);
@@ -916,7 +916,7 @@ public class LevelSelectView : BaseView
                         "hero_level", fightHeroLevel.ToString());
                     if (!UIManager.Instance.GetUiView<FloatHurtNumView>())
                     {
-                        UIManager.Instance.ShowUIViewById(10, CanvasLayerOption.Overlay, null);
+                        UIManager.Instance.ShowUIViewById((int)PanelDef.FloatHurtNumView, CanvasLayerOption.Overlay, null);
                     }
                 }
             );
@@ -933,7 +933,7 @@ public class LevelSelectView : BaseView
                 lv.InitUIData(lgc, levelConfig);
                 lv.SetOnLoadMid(loadGameFightingUIAndHero);
                 lv.SetOnClose(checkGuideShoot);
-                UIManager.Instance.CloseViewById(3, true);
+                UIManager.Instance.CloseViewById((int)PanelDef.LevelSelectView, true);
             });
 
         }, 2f, false, 0);

@@ -89,7 +89,7 @@ public class LotteryChance : BaseView
             goMainBtn.onClick.RemoveAllListeners();
             goMainBtn.onClick.AddListener(() =>
             {
-                UIManager.Instance.CloseViewById(13, true);
+                UIManager.Instance.CloseViewById((int)PanelDef.LotteryChance, true);
                 DataStatistics.Instance.SendToAndroidJsonData_U2A("archer_client", "event", "click_know_red_packet_success_"+src);
             });
 
@@ -99,7 +99,7 @@ public class LotteryChance : BaseView
             {
                 DataStatistics.Instance.GoLottery_U2A();
 
-                UIManager.Instance.CloseViewById(13, true);
+                UIManager.Instance.CloseViewById((int)PanelDef.LotteryChance, true);
                 DataStatistics.Instance.SendToAndroidJsonData_U2A("archer_client", "event", "click_go_lottery_red_packet_success_"+ eventName);
             });
         }

@@ -66,7 +66,7 @@ public class ResumeView : BaseView
 
     void WatchVideo()
     {
-        UIManager.Instance.CloseViewById(20);
+        UIManager.Instance.CloseViewById((int)PanelDef.ResumeView);
         if (onEndAction != null)
             onEndAction(true);
     }
@@ -76,7 +76,7 @@ public class ResumeView : BaseView
         if (onEndAction != null)
             onEndAction(false);
 
-        UIManager.Instance.CloseViewById(20);
+        UIManager.Instance.CloseViewById((int)PanelDef.ResumeView);
     }
 
     void OnApplicationFocus(bool focus)

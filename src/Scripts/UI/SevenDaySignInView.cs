@@ -199,7 +199,7 @@ public class SevenDaySignInView : BaseView
                 if (config.type != SignRewardType.Hero)
                 {
                     Singleton<PlayerInfo>.Instance.AddGold(100000, viewId);
-                    UIManager.Instance.ShowUIViewById(15, CanvasLayerOption.UIEffect, null, GetSignRewardViewType.SignShard, day);
+                    UIManager.Instance.ShowUIViewById((int)PanelDef.GetSignRewardView, CanvasLayerOption.UIEffect, null, GetSignRewardViewType.SignShard, day);
                 }
             }
             else
@@ -208,7 +208,7 @@ public class SevenDaySignInView : BaseView
                 //领取金币，抽奖机会
                 if (config.type != SignRewardType.Hero)
                 {
-                    UIManager.Instance.ShowUIViewById(15, CanvasLayerOption.UIEffect, null, GetSignRewardViewType.SignLottery, day);
+                    UIManager.Instance.ShowUIViewById((int)PanelDef.GetSignRewardView, CanvasLayerOption.UIEffect, null, GetSignRewardViewType.SignLottery, day);
                     Singleton<PlayerInfo>.Instance.AddGold(config.RewardGold, viewId);
                 }
             }
@@ -224,7 +224,7 @@ public class SevenDaySignInView : BaseView
         {
             if (Singleton<HeroDataMgr>.Instance.GetIsHasHero(11))
             {
-                Singleton<PlayerInfo>.Instance.AddGold(config.RewardGold, 12);
+                Singleton<PlayerInfo>.Instance.AddGold(config.RewardGold, (int)PanelDef.SevenDaySignInView);
                 ToastTips.TipToast("已经拥有王母娘娘英雄，直接兑换成5万金币", 2f);
                 if (Singleton<SignInDataMgr>.Instance.IsVide && Singleton<SignInDataMgr>.Instance.IsVideOk)
                 {
@@ -282,7 +282,7 @@ public class SevenDaySignInView : BaseView
         Refresh();
         if (config.type != SignRewardType.Hero)
         {
-            UIManager.Instance.ShowUIViewById(15, CanvasLayerOption.UIEffect, null, GetSignRewardViewType.Compensate, day);
+            UIManager.Instance.ShowUIViewById((int)PanelDef.GetSignRewardView, CanvasLayerOption.UIEffect, null, GetSignRewardViewType.Compensate, day);
         }
     }
 

@@ -96,7 +96,7 @@ public class SkillSelectView : BaseView
 
     private void Close()
     {
-        UIManager.Instance.CloseViewById(19, true);
+        UIManager.Instance.CloseViewById((int)PanelDef.SkillSelectView, true);
         Singleton<LevelController>.Instance.SetHeroPauseState(false);
     }
 

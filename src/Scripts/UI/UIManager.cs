@@ -269,7 +269,7 @@ System.Action<object[]> callBack = null, params object[] parms)
         }
 
 
-        const int LoadingViewId = 6;
+        const int LoadingViewId = (int)PanelDef.LoadingView;
         public void NavToViewByDef(PanelDef panelDef, bool isDestroy = false)
         {
             NavToViewById((int)panelDef, isDestroy);
