@@ -38,7 +38,7 @@ public class LoadingView : BaseView
 	{
 		textTitle.text = lgc.groupName;
 		textOrder.text = "第" + cfg.levelID + "关";
-		if ((bool)progressBar)
+		if (progressBar)
 		{
 			progressBar.fillAmount = 0f;
 		}
@@ -49,7 +49,7 @@ public class LoadingView : BaseView
 		timer += Time.deltaTime;
 		if (timer < loadDuration)
 		{
-			if ((bool)progressBar)
+			if (progressBar)
 			{
 				progressBar.fillAmount = timer / loadDuration;
 			}

@@ -25,7 +25,7 @@ internal class MoveContentParam
 	internal void Update()
 	{
 		timer += Time.deltaTime;
-		if ((bool)content)
+		if (content)
 		{
 			float progress = Mathf.Clamp(timer / duration, 0f, 1f);
 			content.localPosition = Vector3.Lerp(content.localPosition, targetPosition, progress);
