@@ -10,11 +10,11 @@ internal class MoveContentParam
 
 	private float timer;
 
-	public MoveContentParam(Transform c, Vector3 v, float f)
+	public MoveContentParam(Transform content, Vector3 targetPosition, float duration)
 	{
-		content = c;
-		targetPosition = v;
-		duration = f;
+		this.content = content;
+		this.targetPosition = targetPosition;
+		this.duration = duration;
 	}
 
 	internal bool IsEnd()
