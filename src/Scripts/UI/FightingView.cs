@@ -208,17 +208,17 @@ public class FightingView : BaseView
 
         Time.timeScale = 0;
         transBackEusure.gameObject.SetActive(true);
-        Button btnC = transBackEusure.Find("Button_cancel").GetComponent<Button>();
-        Button btnE = transBackEusure.Find("Button_ensure").GetComponent<Button>();
-        btnC.onClick.RemoveAllListeners();
-        btnE.onClick.RemoveAllListeners();
-        btnC.onClick.AddListener(() =>
+        Button btnCancel = transBackEusure.Find("Button_cancel").GetComponent<Button>();
+        Button btnEnsure = transBackEusure.Find("Button_ensure").GetComponent<Button>();
+        btnCancel.onClick.RemoveAllListeners();
+        btnEnsure.onClick.RemoveAllListeners();
+        btnCancel.onClick.AddListener(() =>
         {
             Time.timeScale = 1;
             transBackEusure.gameObject.SetActive(false);
             DataStatistics.Instance.SendToAndroidJsonData_U2A("archer_client", new[] { "event", "fighting_close_cancel" });
         });
-        btnE.onClick.AddListener(() =>
+        btnEnsure.onClick.AddListener(() =>
         {
             Time.timeScale = 1;
             ShowOverTryHeroToast();
@@ -428,9 +428,9 @@ public class FightingView : BaseView
 
         SetSkillUIAnimatonState(true);
 
-        Text Text = transSkill.Find("Text").GetComponent<Text>();
+        Text txtTime = transSkill.Find("Text").GetComponent<Text>();
         Image imageCD = transSkill.Find("Image_skill_cd").GetComponent<Image>();
-        Text.text = string.Empty;
+        txtTime.text = string.Empty;
         imageCD.fillAmount = 0;
 
     }
@@ -453,11 +453,11 @@ public class FightingView : BaseView
         SetSkillImageColor(Color.gray);
     }
 
-    private void SetSkillImageColor(Color c)
+    private void SetSkillImageColor(Color color)
     {
         if(imageSkill)
         {
-            imageSkill.color = c;
+            imageSkill.color = color;
         }
     }
 
