@@ -17,7 +17,7 @@ public class FloatHurtNumView : BaseView
         private float durationStay = 1f;
         private float durationFade = 1f;
         private AnimationState animationState = AnimationState.None;
-        public HpBarType hbt;
+        public HpBarType barType;
 
         public HpItem(Vector3 startPos, GameObject controlTarget)
         {
@@ -104,11 +104,11 @@ public class FloatHurtNumView : BaseView
             }
         }
 
-        private void Move(float p)
+        private void Move(float progress)
         {
             if (target)
             {
-                target.transform.position = Vector3.Lerp(target.transform.position, animationDestPosition, p);
+                target.transform.position = Vector3.Lerp(target.transform.position, animationDestPosition, progress);
             }
         }
 
@@ -118,14 +118,14 @@ public class FloatHurtNumView : BaseView
             target.SetActive(false);
         }
 
-        private void Fade(float a)
+        private void Fade(float alpha)
         {
             for (int i = 0; i < graphics.Count; i++)
             {
                 var g = graphics[i];
                 if (g)
                 {
-                    var color = new Color(g.color.r, g.color.g, g.color.b, a);
+                    var color = new Color(g.color.r, g.color.g, g.color.b, alpha);
                     g.color = color;
                 }
             }
@@ -189,7 +189,7 @@ public class FloatHurtNumView : BaseView
             go.transform.SetParent(transform);
             go.transform.localScale = Vector3.one;
             hpItem = new HpItem(pos, go);
-            hpItem.hbt = isHead ? HpBarType.Head : HpBarType.Normal;
+            hpItem.barType = isHead ? HpBarType.Head : HpBarType.Normal;
         }
         hpItem.Reset(pos);
         hpItem.SetNumber(number);
@@ -204,7 +204,7 @@ public class FloatHurtNumView : BaseView
             if (hpItem.IsEnd())
             {
                 hpItemOnShow.RemoveAt(i);
-                if (hpItem.hbt == HpBarType.Normal)
+                if (hpItem.barType == HpBarType.Normal)
                 {
                     hpItemCacheNormal.Enqueue(hpItem);
                 }
