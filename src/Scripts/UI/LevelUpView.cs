@@ -55,30 +55,30 @@ public class LevelUpView : BaseView
 	{
 		int level = Singleton<HeroDataMgr>.Instance.GetHeroInfo(heroId).Level;
 		HeroConfig heroConfig = Singleton<HeroDataMgr>.Instance.GetHeroConfig(heroId);
-		int hPByLevel = HeroAtributeHelper.GetHPByLevel(heroConfig.hpValue, level - 1);
-		int attackByLevel = HeroAtributeHelper.GetAttackByLevel(heroConfig.attack, level - 1);
-		int deffendByLevel = HeroAtributeHelper.GetDeffendByLevel(level - 1);
-		int hPByLevel2 = HeroAtributeHelper.GetHPByLevel(heroConfig.hpValue, level);
-		int attackByLevel2 = HeroAtributeHelper.GetAttackByLevel(heroConfig.attack, level);
-		int deffendByLevel2 = HeroAtributeHelper.GetDeffendByLevel(level);
-		if (attackByLevel2 > attackByLevel)
+		int oldHp = HeroAtributeHelper.GetHPByLevel(heroConfig.hpValue, level - 1);
+		int oldAttack = HeroAtributeHelper.GetAttackByLevel(heroConfig.attack, level - 1);
+		int oldDeffend = HeroAtributeHelper.GetDeffendByLevel(level - 1);
+		int newHp = HeroAtributeHelper.GetHPByLevel(heroConfig.hpValue, level);
+		int newAttack = HeroAtributeHelper.GetAttackByLevel(heroConfig.attack, level);
+		int newDeffend = HeroAtributeHelper.GetDeffendByLevel(level);
+		if (newAttack > oldAttack)
 		{
-			addAttributes.Add(attackByLevel2 - attackByLevel);
-			txtAttack.text = "攻击力   +" + (attackByLevel2 - attackByLevel).ToString();
+			addAttributes.Add(newAttack - oldAttack);
+			txtAttack.text = "攻击力   +" + (newAttack - oldAttack).ToString();
 		}
-		imgAttack.gameObject.SetActive(attackByLevel2 > attackByLevel);
-		if (hPByLevel2 > hPByLevel)
+		imgAttack.gameObject.SetActive(newAttack > oldAttack);
+		if (newHp > oldHp)
 		{
-			addAttributes.Add(hPByLevel2 - hPByLevel);
-			txtHP.text = "生命值   +" + (hPByLevel2 - hPByLevel).ToString();
+			addAttributes.Add(newHp - oldHp);
+			txtHP.text = "生命值   +" + (newHp - oldHp).ToString();
 		}
-		imgHP.gameObject.SetActive(hPByLevel2 > hPByLevel);
-		if (deffendByLevel2 > deffendByLevel)
+		imgHP.gameObject.SetActive(newHp > oldHp);
+		if (newDeffend > oldDeffend)
 		{
-			addAttributes.Add(deffendByLevel2 - deffendByLevel);
-			txtDef.text = "防御力   +" + (deffendByLevel2 - deffendByLevel).ToString();
+			addAttributes.Add(newDeffend - oldDeffend);
+			txtDef.text = "防御力   +" + (newDeffend - oldDeffend).ToString();
 		}
-		imgDef.gameObject.SetActive(deffendByLevel2 > deffendByLevel);
+		imgDef.gameObject.SetActive(newDeffend > oldDeffend);
 	}
 
 	private void ShowAttribute()
