@@ -80,8 +80,8 @@ public class OptionView : BaseView
         PointerClickListener.Get(btnSound.gameObject).onClick = OnSoundClick;
         PointerClickListener.Get(btnShock.gameObject).onClick = OnShockClick;
         PointerClickListener.Get(btnDir.gameObject).onClick = OnDirClick;
-        PointerClickListener.Get(btnUse.gameObject).onClick = ShowHideScroll2Click;
-        PointerClickListener.Get(btnPrivacy.gameObject).onClick = ShowHideScroll1Click;
+        PointerClickListener.Get(btnUse.gameObject).onClick = OnAgreementClick;
+        PointerClickListener.Get(btnPrivacy.gameObject).onClick = OnPrivacyClick;
     }
 
     protected override void onShow(params object[] args)
@@ -177,12 +177,12 @@ public class OptionView : BaseView
         SetAndroidData("set_shake_click", !isOpen);
     }
 
-    void ShowHideScroll1Click(GameObject go)
+    void OnPrivacyClick(GameObject go)
     {
         F.MonoSingleton<DataStatistics>.Instance.OpenWebPage_U2A("http://cdn.example/web_site/archers_war/privacy_policy.html");
     }
 
-    void ShowHideScroll2Click(GameObject go)
+    void OnAgreementClick(GameObject go)
     {
         F.MonoSingleton<DataStatistics>.Instance.OpenWebPage_U2A("http://cdn.example/web_site/archers_war/user_agreement.html");
     }
