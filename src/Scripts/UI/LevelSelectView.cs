@@ -307,8 +307,8 @@ public class LevelSelectView : BaseView
         var tryedKeyStr = PlayerPrefs.GetString(tryedHeroSaveKey);
         if (!string.IsNullOrEmpty(tryedKeyStr))
         {
-            var id = tryedKeyStr.Split(',');
-            foreach (var str in id)
+            var tryedIds = tryedKeyStr.Split(',');
+            foreach (var str in tryedIds)
             {
                 int i;
                 if (int.TryParse(str, out i))
@@ -629,9 +629,9 @@ public class LevelSelectView : BaseView
         var imageBg = itemRoot.transform.Find("Image_bg").gameObject.GetComponent<Image>();
         Color color = isGroupUnlock ? Color.white : Color.white * 0.5f;
         color.a = 1;
-        var imageLove = itemRoot.Find("Image_bg/Image_lock");
+        var imageLock = itemRoot.Find("Image_bg/Image_lock");
         imageBg.color = color;
-        imageLove.gameObject.SetActive(!isGroupUnlock);
+        imageLock.gameObject.SetActive(!isGroupUnlock);
     }
     /// <summary>
     /// 设置关卡，选中显示的效果QQQ
@@ -780,10 +780,10 @@ public class LevelSelectView : BaseView
         {
             Canvas.ForceUpdateCanvases();
         }
-        var layou = content.GetComponent<VerticalLayoutGroup>();
+        var layout = content.GetComponent<VerticalLayoutGroup>();
         float viewPortH = content.parent.GetComponent<RectTransform>().rect.height;
-        float itemH = layou.spacing + content.GetChild(0).GetComponent<RectTransform>().rect.height;
-        float maxHeight = totalCount * itemH - viewPortH + layou.padding.top;
+        float itemH = layout.spacing + content.GetChild(0).GetComponent<RectTransform>().rect.height;
+        float maxHeight = totalCount * itemH - viewPortH + layout.padding.top;
         float targetY = showIndex * itemH - viewPortH * 0.5f;
         targetY = Mathf.Clamp(targetY, 0, maxHeight);
         Vector3 originPos = new Vector3(content.localPosition.x, targetY, content.localPosition.z);
