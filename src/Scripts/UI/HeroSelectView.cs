@@ -231,9 +231,9 @@ public class HeroSelectView : G.UI.BaseView {
 
             // 绑定特效 格式为骨骼名|特效名
             if (!string.IsNullOrEmpty(effectParam)) {
-                string[] sr = effectParam.Split('|');
-                handFxBone = skeletonGraphicHero.Skeleton.FindBone(sr[0]);
-                F.AssetLoader.InstantiateAsync(sr[1], (effectObj) => {
+                string[] splitParam = effectParam.Split('|');
+                handFxBone = skeletonGraphicHero.Skeleton.FindBone(splitParam[0]);
+                F.AssetLoader.InstantiateAsync(splitParam[1], (effectObj) => {
                     handFxObject = effectObj;
                     handFxObject.transform.SetParent(skeletonGraphicHero.transform, false);
                     handFxObject.transform.localPosition = UnityEngine.Vector3.zero;

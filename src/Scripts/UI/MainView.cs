@@ -259,11 +259,11 @@ public class MainView : BaseView
              });
             if (!string.IsNullOrEmpty(effectParam))
             {
-                var val = effectParam.Split('|');
+                var splitParam = effectParam.Split('|');
 
-                handFxBone = skeletonGraphicHero.Skeleton.FindBone(val[0]);
+                handFxBone = skeletonGraphicHero.Skeleton.FindBone(splitParam[0]);
 
-                AssetLoader.InstantiateAsync(val[1], (effectObj) =>
+                AssetLoader.InstantiateAsync(splitParam[1], (effectObj) =>
                 {
                     handFxObject = effectObj;
                     handFxObject.transform.SetParent(skeletonGraphicHero.transform, false);
