@@ -383,8 +383,7 @@ public class MainView : BaseView
     #region 入口
     private void ShowTreasureHuntBtn()
     {
-        var value = btnTreasureHunt;
-        value.gameObject.SetActive(true);
+        btnTreasureHunt.gameObject.SetActive(true);
         PlayRightTioBtnAnim();
     }
 

@@ -331,8 +331,7 @@ public class PauseView : BaseView
         int tag = (int)config.enhanceType;
         foreach (SkillSelectConfig c in gotSkills)
         {
-            int c1 = (int)c.enhanceType;
-            if (tag == c1)
+            if (tag == (int)c.enhanceType)
             {
                 return c;
             }

@@ -157,8 +157,7 @@ public class SevenDaySignInView : BaseView
                 Text txtLotteryNum1 = goList[i].transform.Find("txtLotteryNum").GetComponent<Text>();
                 CanvasGroup Shard = goList[i].transform.Find("Shard").GetComponent<CanvasGroup>();
                 CanvasGroup Lottery = goList[i].transform.Find("Lottery").GetComponent<CanvasGroup>();
-                bool IsReceieveShard1 = Singleton<SignInDataMgr>.Instance.IsReceieveShard;
-                txtLotteryNum1.text = IsReceieveShard1 ? string.Format("抽奖机会x{0}", config.RewadLottery) : "";
+                txtLotteryNum1.text = Singleton<SignInDataMgr>.Instance.IsReceieveShard ? string.Format("抽奖机会x{0}", config.RewadLottery) : "";
 
                 if (signInState == 1)
                 {

@@ -152,8 +152,7 @@ public class SkillSelectView : BaseView
     {
         var listRoot = doublePanel.Find("Panel_get_list");
         var item = listRoot.GetChild(0).gameObject;
-        var symbol = listRoot.GetComponent<HorizontalLayoutGroup>();
-        symbol.spacing = space;
+        listRoot.GetComponent<HorizontalLayoutGroup>().spacing = space;
         for (var count = 0; count != sscs.Length; ++count)
         {
             GameObject go = null;

@@ -18,8 +18,7 @@ public class SkillTipView : MonoBehaviour
 
     private void Hide()
     {
-        var c = UIManager.Instance.GetCanvasLayer(CanvasLayerOption.CachePool);
-        transform.SetParent(c.transform);
+        transform.SetParent(UIManager.Instance.GetCanvasLayer(CanvasLayerOption.CachePool).transform);
         gameObject.SetActive(false);
         CancelInvoke("Hide");
     }
