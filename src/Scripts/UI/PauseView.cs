@@ -252,9 +252,9 @@ public class PauseView : BaseView
         }
     }
 
-    string GetLocalTitle(EnhanceType t)
+    string GetLocalTitle(EnhanceType enhanceType)
     {
-        switch (t)
+        switch (enhanceType)
         {
             case EnhanceType.Attack:
                 return "攻击值";

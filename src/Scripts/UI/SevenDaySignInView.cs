@@ -154,16 +154,16 @@ public class SevenDaySignInView : BaseView
             }
             else
             {
-                Text txtLotteryNum1 = goList[i].transform.Find("txtLotteryNum").GetComponent<Text>();
+                Text txtLotteryNum = goList[i].transform.Find("txtLotteryNum").GetComponent<Text>();
                 CanvasGroup Shard = goList[i].transform.Find("Shard").GetComponent<CanvasGroup>();
                 CanvasGroup Lottery = goList[i].transform.Find("Lottery").GetComponent<CanvasGroup>();
-                txtLotteryNum1.text = Singleton<SignInDataMgr>.Instance.IsReceieveShard ? string.Format("抽奖机会x{0}", config.RewadLottery) : "";
+                txtLotteryNum.text = Singleton<SignInDataMgr>.Instance.IsReceieveShard ? string.Format("抽奖机会x{0}", config.RewadLottery) : "";
 
                 if (signInState == 1)
                 {
                     txtDay.SetAlpha(0.33f);
                     txtGold.SetAlpha(0.33f);
-                    txtLotteryNum1.SetAlpha(0.33f);
+                    txtLotteryNum.SetAlpha(0.33f);
                     Lottery.alpha = 0.33f;
                     Shard.alpha = 0.33f;
                 }
@@ -171,7 +171,7 @@ public class SevenDaySignInView : BaseView
                 {
                     txtDay.SetAlpha(1f);
                     txtGold.SetAlpha(1f);
-                    txtLotteryNum1.SetAlpha(1f);
+                    txtLotteryNum.SetAlpha(1f);
                     Lottery.alpha = 1f;
                     Shard.alpha = 1f;
                 }

@@ -38,9 +38,9 @@ public class SkillSelectView : BaseView
 		btnClose.onClick.RemoveAllListeners();
 		btnClose.onClick.AddListener(Close);
 
-        Button trBtnGetAllButtton = trBtnGetAll.GetComponent<Button>();
-        trBtnGetAllButtton.onClick.RemoveAllListeners();
-        trBtnGetAllButtton.onClick.AddListener(GetAll);
+        Button btnGetAll = trBtnGetAll.GetComponent<Button>();
+        btnGetAll.onClick.RemoveAllListeners();
+        btnGetAll.onClick.AddListener(GetAll);
     }
 
     private  string skillImageName = "card_book";
@@ -88,9 +88,9 @@ public class SkillSelectView : BaseView
     private void GetAll()
     {
         trBtnGetAll.Find("Image_play").gameObject.SetActive(false);
-        var trBtnGetAllButtton1 = trBtnGetAll.GetComponent<Button>();
-        trBtnGetAllButtton1.onClick.RemoveAllListeners();
-        trBtnGetAllButtton1.onClick.AddListener(Close);
+        var btnGetAll = trBtnGetAll.GetComponent<Button>();
+        btnGetAll.onClick.RemoveAllListeners();
+        btnGetAll.onClick.AddListener(Close);
         InitDoublePanelInfo(false, "收下", cfgCache.ToArray());
     }
 

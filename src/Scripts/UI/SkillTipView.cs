@@ -33,20 +33,20 @@ public class SkillTipView : MonoBehaviour
 
     public void SetPos(Transform referTransform, SkillTipPosType type)
     {
-        Vector3 v;
+        Vector3 offset;
         switch (type)
         {
             case SkillTipPosType.Left:
-                v = new Vector3(-600, 60, (0));
+                offset = new Vector3(-600, 60, 0);
                 img.transform.localEulerAngles = Vector3.zero;
                 break;
             case SkillTipPosType.Right:
-                v = new Vector3(600, 60, 0);
+                offset = new Vector3(600, 60, 0);
                 img.transform.localEulerAngles = new Vector3(0,180,0);
                 break;
             default:
                 throw new System.ArgumentOutOfRangeException("type", type, null);
         }
-        transform.position = referTransform.TransformPoint(v);
+        transform.position = referTransform.TransformPoint(offset);
     }
 }
