@@ -355,7 +355,7 @@ public class PauseView : BaseView
         trPauseRoot.gameObject.SetActive(false);
         UIManager.Instance.CloseViewById((int)PanelDef.LoadingView, true);
         UIManager.Instance.CloseViewById((int)PanelDef.PauseView, true);
-        UIManager.Instance.ShowUIViewById((int)PanelDef.LevelSelectView, CanvasLayerOption.Game, (o2) => { }, "st_restart");
+        UIManager.Instance.ShowUIViewById((int)PanelDef.LevelSelectView, CanvasLayerOption.Game, (o) => { }, LevelSelectView.START_TYPE_RESTART);
     }
 
     void LoadLoadingView(Action<object[]> onFinish)
