@@ -10,7 +10,7 @@ public class DebugTool : MonoBehaviour {
     bool debugUIState = false;
     Rect rectShow;
     Rect rectOn, rectOff;
-    float p;
+    float showProgress;
     public static bool isUseDebugAiDataS = false;
     public static bool isDebugPixelPaint = false;
     public static float angleS = 30;
@@ -162,10 +162,10 @@ public class DebugTool : MonoBehaviour {
         GUILayout.EndScrollView();
         GUILayout.EndArea();
 
-        p += ((debugUIState ? UnityEngine.Time.deltaTime : UnityEngine.Time.deltaTime * -1) * uiOutSpeed);
-        p = Mathf.Clamp01(p);
+        showProgress += ((debugUIState ? UnityEngine.Time.deltaTime : UnityEngine.Time.deltaTime * -1) * uiOutSpeed);
+        showProgress = Mathf.Clamp01(showProgress);
 
-        rectShow = LerpRect(rectOff, rectOn, p);
+        rectShow = LerpRect(rectOff, rectOn, showProgress);
         //击中调试
         this.DrawDebugFactorGUI();
         this.TestMd5();
@@ -303,10 +303,10 @@ public class DebugTool : MonoBehaviour {
             GUILayout.BeginArea(testHitFactor, GUI.skin.box);
             for (int i = 0; i < testMd5Content.Length; i++)
             {
-                string a = testMd5Content[i];
-                if (GUILayout.Button(a, GUILayout.Height(50), GUILayout.Width(200)))
+                string md5Content = testMd5Content[i];
+                if (GUILayout.Button(md5Content, GUILayout.Height(50), GUILayout.Width(200)))
                 {
-                    StartCoroutine(Utils.RequestPixelPaint(a, "signin_price", (bool isOK, string back) =>
+                    StartCoroutine(Utils.RequestPixelPaint(md5Content, "signin_price", (bool isOK, string back) =>
                     {
                         this.backData = back;
                         this.isOk = isOK;
@@ -326,9 +326,9 @@ public class DebugTool : MonoBehaviour {
     {
         for (int i = 0; i < testMd5Content.Length; i++)
         {
-            string a = testMd5Content[i];
-            string oo= Utils.GetMd5String(a, 10);
-            Debug.Log(a+":"+oo);
+            string md5Content = testMd5Content[i];
+            string md5 = Utils.GetMd5String(md5Content, 10);
+            Debug.Log(md5Content+":"+md5);
         }
     }
 
