@@ -31,7 +31,7 @@ public class GetNewHeroView : BaseView
         btnReceive = transform.Find("Canvas/btnReceive").GetComponent<Button>();
         btnUse = transform.Find("Canvas/btnUse").GetComponent<Button>();
         RectTransform rectTransform = imgName.transform.parent as RectTransform;
-        rectTransform!.anchorMin = UiAnchor.MiddleCenter;
+        rectTransform.anchorMin = UiAnchor.MiddleCenter;
         rectTransform.anchorMax = UiAnchor.MiddleCenter;
         rectTransform.anchoredPosition = Vector2.zero;
         skeletonGraphicHero.gameObject.SetActive(false);
