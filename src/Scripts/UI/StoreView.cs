@@ -17,7 +17,7 @@ public class StoreView : BaseView
     private void Open()
     {
         Debug.Log("StoreView");
-        UIManager.Instance.ShowUIViewById(2, CanvasLayerOption.Game);
+        UIManager.Instance.ShowUIViewById((int)PanelDef.GetNewHeroView, CanvasLayerOption.Game);
     }
 
 
