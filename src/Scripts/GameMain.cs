@@ -55,8 +55,7 @@ public class GameMain : MonoSingleton<GameMain>
     /// </summary>
     private void LoadGuideView()
     {
-        AssetLoader loader = MonoSingleton<AssetLoader>.Instance;
-        loader.LoadAssetASyncByAddressable<GameObject>("GuideMaskView", (go, handle) =>
+        MonoSingleton<AssetLoader>.Instance.LoadAssetASyncByAddressable<GameObject>("GuideMaskView", (go, handle) =>
         {
             Transform transform = UIManager.Instance.GetCanvasLayer(CanvasLayerOption.UIMask).transform;
             GameObject instanceObject = Instantiate(go, transform);
